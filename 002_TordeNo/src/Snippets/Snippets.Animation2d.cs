@@ -1,0 +1,6 @@
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework;
+
+namespace Snippets
+{
+}

@@ -1,0 +1,14 @@
+namespace TordeNo
+{	
+	/// <summary>
+	/// An empty class with no fields or behaviour.
+	/// </summary>
+	public class PlayerControlSaved{
+		public PlayerControlSaved()
+		{
+		}
+
+	}
+
+
+}
