@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework;
-using Sce.PlayStation.Core.Input;
 using TordeNo;
 
 namespace Snippets

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Microsoft.Xna.Framework.Storage;
 using Sce.PlayStation.Core.Services;
 
 namespace Snippets

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using TordeNo.Networking;
 using TordeNo;
-using OS = Sce.PlayStation.Core;
 
 namespace Snippets
 {

@@ -198,6 +198,13 @@ namespace Snippets
                 printFlags |= PrintFlags.Scale;
             }
 
+            // ScaleDiv2 draws at half the font's scale.
+            if ((printFlags & PrintFlags.ScaleDiv2) != 0)
+            {
+                escala = scale / 2;
+                printFlags |= PrintFlags.Scale;
+            }
+
             int scanIndex = 0;
 
             while (true)
@@ -245,7 +252,7 @@ namespace Snippets
 			// A line wider than the limit is squeezed horizontally only. For example, width 200
 			// against a limit 150 gives a factor of 0.75 on escala.X, and the height stays the
 			// same.
-			if (WD_withMaxWidth || (textWidth > maxTextWidth))
+			if ((printFlags & PrintFlags.NoZoom) == 0 && (WD_withMaxWidth || (textWidth > maxTextWidth)))
 			{
 				int maxWordWidth;
 				
@@ -266,6 +273,9 @@ namespace Snippets
 
 			// yCut moves every line up by a fixed amount from the constructor.
 			y -= yCut;
+
+			if ((printFlags & PrintFlags.vCenter) != 0)
+				y -= fontHeight * escala.Y / 2;
 
 			if ((printFlags & PrintFlags.Centered) != 0)
 				x -= (textWidth / 2);
@@ -499,6 +509,9 @@ namespace Snippets
 			if ((printFlags & PrintFlags.FixedFont) != 0)
 				vect.X += ((fixedFontSize*escala.X) - ((ch.rect.Width+interletterSpace) * escala.X))/2;
 			
+			// Shadow draws a black copy one pixel (scaled) down and right first.
+			if ((printFlags & PrintFlags.Shadow) != 0)
+				batch.Draw(fontTex, vect + escala, ch.rect, new Color((byte)0, (byte)0, (byte)0, actualPrintColor.A), 0, Vector2.Zero, escala, SpriteEffects.None, 0);
 			batch.Draw(fontTex, vect, ch.rect, actualPrintColor, 0, Vector2.Zero, escala, SpriteEffects.None, 0);
 
 			if ((printFlags & PrintFlags.FixedFont) != 0)

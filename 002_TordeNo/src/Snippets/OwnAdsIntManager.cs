@@ -1,8 +1,8 @@
+using TordeNo;
 using TordeNo.Networking;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using OS = Sce.PlayStation.Core;
 
 namespace Snippets
 {

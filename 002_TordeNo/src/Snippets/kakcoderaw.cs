@@ -4,7 +4,6 @@ using System.IO;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using Sce.PlayStation.Core.Services;
-using Sce.PlayStation.Core;
 using TordeNo;
 using Snippets;
 using System.Linq;
@@ -418,6 +417,12 @@ namespace TordeNo {
 		DAMAGE_ON_WALK = 15,
 		DOOR_GENERATOR = 16,
 		DOOR_SWITCH = 17,
+		COMPLETE = SOLID,
+		PUSH_BACK = 2,
+		USABLE = LAUNCH_UP,
+		LAUNCHER = LAUNCH_UP,
+		RAT_PASSAGE = HORIZONTAL_RAT_PASSAGE,
+		DAMAGE = DAMAGE_ON_WALK,
 	};
 }
 
@@ -487,7 +492,12 @@ namespace Snippets
 		Alpha = 4,
 		RightAlign = 8,
 		Scale = 32,
-		FixedFont = 64
+		FixedFont = 64,
+		hCenter = Centered,
+		ScaleDiv2 = 128,
+		NoZoom = 256,
+		Shadow = 512,
+		vCenter = 1024
 	}
 
 	public enum SetAdConf

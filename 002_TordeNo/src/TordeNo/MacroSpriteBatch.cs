@@ -36,7 +36,7 @@ namespace TordeNo
         return (0);
     }
 
-    public void render( SpriteBatch spriteBatch, Animation2D anim, int nMacroSprite, int xPos, int yPos, float zPos, bool flipX, int alpha = 255, float zoom = 1f  )
+    public void render( SpriteBatch spriteBatch, Animation2D anim, int nMacroSprite, int xPos, int yPos, float zPos = 0, bool flipX = false, int alpha = 255, float zoom = 1f  )
     {      
       Color col;
       // Full opacity uses plain white so the texture colours are drawn unchanged.

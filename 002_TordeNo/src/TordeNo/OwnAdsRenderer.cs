@@ -81,7 +81,7 @@ namespace TordeNo
                 if (!dummySentException)
                 {
                     dummySentException = true;
-                    g.network.debugLog(-1, Snippets.CrashReportHelper.getStackTrace(ex));
+                    Networking.NetSend.debugLog(-1, Snippets.CrashReportHelper.getStackTrace(ex));
                 }
             }
         }

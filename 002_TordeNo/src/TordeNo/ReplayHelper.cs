@@ -39,8 +39,8 @@ namespace TordeNo
         }
 
         /// <summary>
-        /// Returns false when the level file is absent; when it exists the method throws, so a
-        /// successful load never returns true.
+        /// Returns false when the level file is absent; otherwise reads its recorded snapshots, the
+        /// "gs" sections that GameSnapshot.save writes, into the list reproduceControls plays.
         /// </summary>
         public static bool loadFromFile() 
         {
@@ -54,9 +54,19 @@ namespace TordeNo
 
             if(stream == null)
                  return (false);
-             
 
-            throw new Exception("error");
+            KMLReader kml = new KMLReader(stream);
+            string name;
+            while(kml.readHeader(out name) == KMLReaderStatus.OK)
+            {
+                if(name != "gs")
+                    continue;
+                GameSnapshot snapshot = new GameSnapshot();
+                if(!snapshot.load(kml))
+                    break;
+                saveGame.Add(snapshot);
+            }
+            return (true);
         }
 
         static public bool isReplayModeActive() 

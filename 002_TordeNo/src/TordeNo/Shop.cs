@@ -4,11 +4,9 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Sce.PlayStation.Core.Input;
 using TordeNo.Gui;
 using TordeNo.Menu;
 using Snippets;
-using Sce.PlayStation.Core;
 
 namespace TordeNo
 {

@@ -2,8 +2,6 @@ using Snippets;
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Sce.PlayStation.Core.Input;
-using Sce.PlayStation.Core;
 
 using TordeNo.Gui;
 

@@ -1,0 +1,9 @@
+namespace Snippets
+{
+	/// <summary>
+	/// Font settings a menu button keeps for its label.
+	/// </summary>
+	public class KFontInfo
+	{
+	}
+}

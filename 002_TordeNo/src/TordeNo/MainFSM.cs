@@ -1,0 +1,180 @@
+using System;
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Input.Touch;
+using Snippets;
+using TordeNo.Menu;
+using TordeNo.Networking;
+
+namespace TordeNo
+{
+	/// <summary>
+	/// Runs the game's states (g.status): the first load, the "Loading..." screen while the
+	/// second load is stepped, the menus, and playing a level.
+	/// </summary>
+	class MainFSM
+	{
+		public const int LevelsPerWorld = 8;
+
+		Action onExit;
+		IEnumerator<bool> secondLoad;
+		Keyb keyboard = new Keyb();
+
+		public MainFSM(Action _onExit)
+		{
+			onExit = _onExit;
+		}
+
+		public void Initialize()
+		{
+			// Taps drive the menus; on the desktop the mouse stands for the touch screen.
+			TouchPanel.EnabledGestures = GestureType.Tap;
+			TouchPanel.EnableMouseGestures = true;
+			TouchPanel.EnableMouseTouchPoint = true;
+		}
+
+		public void LoadContent()
+		{
+			g.guiWidth = g.gameWidth = 960;
+			g.guiHeight = g.gameHeight = 544;
+			g.screenWidth = g.GraphicsDevice.PresentationParameters.BackBufferWidth;
+			g.screenHeight = g.GraphicsDevice.PresentationParameters.BackBufferHeight;
+			g.lastViewport = g.GraphicsDevice.Viewport;
+			g.guiSpriteBatch = new SpriteBatch(g.GraphicsDevice);
+			g.gameSpriteBatch = new SpriteBatch(g.GraphicsDevice);
+			GestureManager.setGUITransformationParameters(0, 0, (float)g.guiWidth / g.screenWidth, (float)g.guiHeight / g.screenHeight);
+
+			g.inAppManager.initialize(InAppHelper.inAppErrorCallback, InAppHelper.inAppStatusChanged, g.cfg.iapLogErrors, g.cfg.iapLogAll);
+			List<ManualInAppInfo> products = new List<ManualInAppInfo>();
+			foreach (string id in new string[] { "UNLOCK", "hint5.0", "hint5.1", "hint5.2", "hintInf.0" })
+				products.Add(new ManualInAppInfo { productID = id, description = id });
+			g.inAppManager.setProductListIDs(products);
+		}
+
+		/// <summary>
+		/// The level file of a menu slot: world 0, slot 0 is level 1.
+		/// </summary>
+		public int getRealLevel(int world, int subLevel)
+		{
+			return world * LevelsPerWorld + subLevel + 1;
+		}
+
+		public void initGame()
+		{
+			ThreadLoading.instance.gameLoadLevelContent(getRealLevel(g.currentWorld, g.currentSubLevel));
+			g.status = FSMStatus.FSM_PLAYING;
+		}
+
+		void readInput(TordeNoTime time)
+		{
+			g.pad.update();
+			keyboard.update();
+			GestureManager.Update(time);
+			if (g.pad.buttonJustPressed(PadKey.Select) || keyboard.isKeyPressed(Keys.Escape))
+				g.backPressed = true;
+		}
+
+		public void Update(TordeNoTime time)
+		{
+			readInput(time);
+			switch (g.status)
+			{
+				case FSMStatus.FSM_FIRST_LOAD:
+					Initialization.initialize();
+					secondLoad = ThreadLoading.secondLoadObject().GetEnumerator();
+					g.status = FSMStatus.FSM_SECOND_LOAD;
+					break;
+				case FSMStatus.FSM_SECOND_LOAD:
+					// One step a frame, so the loading screen keeps drawing.
+					if (secondLoad.MoveNext())
+						break;
+					g.menuManager.addMenu(new MenuMain());
+					g.status = FSMStatus.FSM_MENU;
+					break;
+				case FSMStatus.FSM_MENU:
+					if (g.ownAdsControl != null)
+						g.ownAdsControl.Update(time);
+					else
+						g.menuManager.Update(time);
+					NetTools.checkInmenuMessages();
+					GoogleTrackerManager.update();
+					g.inAppManager.update();
+					break;
+				case FSMStatus.FSM_PLAYING:
+					g.game.update(time);
+					// A level that ends, beaten, lost or quit, goes back to its world's level menu
+					// once the fade is done.
+					if (g.endingLevel && g.fadeout >= 255)
+					{
+						Sound.stopDuckSound();
+						g.backPressed = false;
+						g.status = FSMStatus.FSM_MENU;
+						g.menuManager.getCurrentMenu().gotFocusFromBack();
+					}
+					break;
+			}
+		}
+
+		public void Draw(TordeNoTime time)
+		{
+			switch (g.status)
+			{
+				case FSMStatus.FSM_SECOND_LOAD:
+					GTools.beginGuiSpriteBatch();
+					MenuMain.drawBackground();
+					g.ingameFont.print(g.guiSpriteBatch, g.guiWidth / 2, g.guiHeight / 2, "Loading...", PrintFlags.Centered);
+					g.guiSpriteBatch.End();
+					break;
+				case FSMStatus.FSM_MENU:
+					g.menuManager.Draw(time);
+					if (g.ownAdsControl != null)
+						g.ownAdsControl.Draw(time);
+					break;
+				case FSMStatus.FSM_PLAYING:
+					g.game.draw(time);
+					break;
+			}
+		}
+
+		public void OnActivated()
+		{
+			g.deactivated = false;
+			NetThread.restartIfNotRunning();
+		}
+
+		public void OnDeactivated()
+		{
+			g.deactivated = true;
+			GameStorage.saveData();
+			GameStorage.saveNetworkThreadData();
+		}
+
+		public void OnExiting()
+		{
+			g.exitMode = true;
+			GameStorage.saveData();
+			GameStorage.saveNetworkThreadData();
+		}
+
+		public void OnDeviceReset()
+		{
+			if (g.status == FSMStatus.FSM_PLAYING)
+				ThreadLoading.reloadLevelOnContextLost();
+		}
+
+		public void Exit()
+		{
+			onExit();
+		}
+
+		/// <summary>
+		/// What a crash report tells of the game's state.
+		/// </summary>
+		public static string getCrashAppString()
+		{
+			return string.Format("{0} level {1} ({2}-{3})", g.status, g.currentLevel, g.currentWorld + 1, g.currentSubLevel + 1);
+		}
+	}
+}
