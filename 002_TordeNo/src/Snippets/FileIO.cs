@@ -6,11 +6,18 @@ using System.Linq;
 namespace Snippets
 {
     /// <summary>
-    /// Content is read from /Application, local and roaming files from /Documents; roaming
+    /// Content is read from applicationRoot, local and roaming files from documentsRoot; roaming
     /// currently maps to local.
     /// </summary>
     static class FileIO
     {
+        /// <summary>
+        /// The roots that stand for the device's /Application and /Documents: the program's
+        /// folder, and a writable folder of the user's.
+        /// </summary>
+        public static string applicationRoot = AppContext.BaseDirectory;
+        public static string documentsRoot = Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "TordeNo")).FullName + "/";
+
         public static void initialize()
         {
         }
@@ -20,9 +27,9 @@ namespace Snippets
         /// </summary>
         public static MemoryStream readContentFile(string fn)
         {
-            MemoryStream ms = readGenericFile("/Application/"+fn);
+            MemoryStream ms = readGenericFile(applicationRoot+fn);
             if (ms != null) return ms;
-            return readGenericFile("/Application/Content/" + fn);
+            return readGenericFile(applicationRoot+"Content/" + fn);
         }
 
         public static MemoryStream readRoamingFile(string fn)
@@ -37,13 +44,13 @@ namespace Snippets
 
         public static MemoryStream readLocalFile(string fn)
         {
-            MemoryStream ms = readGenericFile("/Documents/"+fn);
+            MemoryStream ms = readGenericFile(documentsRoot+fn);
             return ms;
         }
 
         public static void writeLocalFile(string fn, MemoryStream ms)
         {
-            writeGenericFile("/Documents/"+fn, ms);
+            writeGenericFile(documentsRoot+fn, ms);
         }
 
         /// <summary>
@@ -114,7 +121,7 @@ namespace Snippets
         {
             try
             {
-                return File.Exists("/Documents/"+fn);
+                return File.Exists(documentsRoot+fn);
             }
             catch(Exception e)
             {
@@ -125,7 +132,7 @@ namespace Snippets
 
         public static bool contentFileExists(String fn)
         {
-            fn = "/Application/"+fn;
+            fn = applicationRoot+fn;
             try
             {
                 return File.Exists(fn);
