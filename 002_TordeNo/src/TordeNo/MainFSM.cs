@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -67,10 +68,30 @@ namespace TordeNo
 			g.status = FSMStatus.FSM_PLAYING;
 		}
 
+		/// <summary>
+		/// MonoGame's desktop build gives the touch panel no events of its own; the mouse is handed
+		/// on to it as the touch screen's finger, so taps and touches work as on the device.
+		/// </summary>
+		static readonly MethodInfo addTouchEvent = typeof(TouchPanel).GetMethod("AddEvent", BindingFlags.NonPublic | BindingFlags.Static, null,
+			new Type[] { typeof(int), typeof(TouchLocationState), typeof(Vector2), typeof(bool) }, null);
+		MouseState lastMouse;
+
+		void feedMouseToTouchPanel()
+		{
+			MouseState mouse = Mouse.GetState();
+			bool down = mouse.LeftButton == ButtonState.Pressed, wasDown = lastMouse.LeftButton == ButtonState.Pressed;
+			lastMouse = mouse;
+			if (!down && !wasDown)
+				return;
+			TouchLocationState state = !down ? TouchLocationState.Released : wasDown ? TouchLocationState.Moved : TouchLocationState.Pressed;
+			addTouchEvent.Invoke(null, new object[] { 0, state, new Vector2(mouse.X, mouse.Y), true });
+		}
+
 		void readInput(TordeNoTime time)
 		{
 			g.pad.update();
 			keyboard.update();
+			feedMouseToTouchPanel();
 			GestureManager.Update(time);
 			if (g.pad.buttonJustPressed(PadKey.Select) || keyboard.isKeyPressed(Keys.Escape))
 				g.backPressed = true;

@@ -87,6 +87,8 @@ namespace TordeNo.Menu
 					String.Format("ID: {0} (online {1}) vr {2}", 
 						g.anonymousUserId, g.cfg.onlineID, Tools.getGameVersionString(true)));
 			}
+			// The hidden "debug" button lies over the header.
+			InvisibleButton.place("debug", g.guiSpriteBatch, new Rectangle(0, 104, g.guiWidth, g.ui.header.Height), false);
 			{
 				Texture2D back=g.ui.backButton;
 				Rectangle backRect=new Rectangle(g.guiWidth-back.Width-4, 8, back.Width, back.Height);

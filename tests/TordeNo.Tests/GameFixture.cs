@@ -1,0 +1,44 @@
+using System;
+using System.IO;
+using Snippets;
+using TordeNo.Menu;
+using Xunit;
+
+namespace TordeNo.Tests
+{
+	/// <summary>
+	/// The real game, started once for the tests that need it (under Xvfb where there is no
+	/// display), with its saves in a folder of its own.
+	/// </summary>
+	public class GameFixture : IDisposable
+	{
+		internal XNAMain game;
+
+		public GameFixture()
+		{
+			FileIO.documentsRoot = Directory.CreateTempSubdirectory("tordeno").FullName + "/";
+			game = new XNAMain();
+			runUntil(() => g.menuManager.getCurrentMenu() is MenuMain, 300);
+		}
+
+		/// <summary>
+		/// Runs frames until the condition holds; false if it never does within maxFrames.
+		/// </summary>
+		internal bool runUntil(Func<bool> condition, int maxFrames)
+		{
+			for (int i = 0; i < maxFrames && !condition(); i++)
+				game.RunOneFrame();
+			return condition();
+		}
+
+		public void Dispose()
+		{
+			game.Dispose();
+		}
+	}
+
+	[CollectionDefinition("game state")]
+	public class GameStateCollection : ICollectionFixture<GameFixture>
+	{
+	}
+}
