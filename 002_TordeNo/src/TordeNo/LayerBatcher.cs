@@ -56,6 +56,10 @@ namespace TordeNo
 					TileData td = layer.getTileAt(x, y);
 					if (td.bmpID != nBmp)
 						continue;
+					// Tiles that change while playing are drawn on their own: the destructible
+					// ones (GameClass.drawExposionableTiles) and the door switches (DoorSwitch).
+					if (layer.getTileProperty(x, y, (int)TileProp.DESTRUCTIBLE) != 0 || layer.getTileProperty(x, y, (int)TileProp.DOOR_SWITCH) != 0)
+						continue;
 					// The picture holds the tile at (column, row) of its 8 unit grid; index packs
 					// column plus 256 times row.
 					float u0 = (td.index & 255) * TileSize / (float)bmp.originalWidth;

@@ -109,6 +109,13 @@ namespace TordeNo
                              giveShopObjectToPlayer(itemId);
                          }
                       }
+                     else
+                     {
+                         // Taps on the items and on the exit button drawn by renderShop.
+                         string option;
+                         if (MenuGenerator.RtUpdate(out option))
+                             updateShopMenu(option);
+                     }
                  }
                 break;
             case (int)StatusShop.FinishSelection:
