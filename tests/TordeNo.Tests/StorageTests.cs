@@ -8,6 +8,8 @@ namespace TordeNo.Tests
 	[Collection("game state")]
 	public class StorageTests : IDisposable
 	{
+		string gameRoot = FileIO.documentsRoot;
+
 		public StorageTests()
 		{
 			FileIO.documentsRoot = Directory.CreateTempSubdirectory("tordeno").FullName + "/";
@@ -17,6 +19,7 @@ namespace TordeNo.Tests
 		public void Dispose()
 		{
 			Directory.Delete(FileIO.documentsRoot, true);
+			FileIO.documentsRoot = gameRoot;
 			g.cfg = new GameConfig();
 			g.progress = new GameProgress();
 		}
