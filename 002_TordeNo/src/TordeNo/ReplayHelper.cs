@@ -40,7 +40,8 @@ namespace TordeNo
 
         /// <summary>
         /// Returns false when the level file is absent; otherwise reads its recorded snapshots, the
-        /// "gs" sections that GameSnapshot.save writes, into the list reproduceControls plays.
+        /// "gs" sections that GameSnapshot.save writes, into the list reproduceControls plays, and
+        /// its shop purchases.
         /// </summary>
         public static bool loadFromFile() 
         {
@@ -59,6 +60,9 @@ namespace TordeNo
             string name;
             while(kml.readHeader(out name) == KMLReaderStatus.OK)
             {
+                // "shop" entries are the items bought, in order, that the shop hands over in replay.
+                if(name == "shop")
+                    addShopPurchase(kml.readInteger());
                 if(name != "gs")
                     continue;
                 GameSnapshot snapshot = new GameSnapshot();
