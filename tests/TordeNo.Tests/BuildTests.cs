@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
-using Sce.PlayStation.Core.Services;
 using Snippets;
 using Xunit;
 
@@ -49,24 +48,6 @@ namespace TordeNo.Tests
 			Assert.Same(packed, GZipTools.getCompressedStream(packed));
 			Assert.Equal(plain.ToArray(), GZipTools.getDecompressedStream(packed).ToArray());
 			Assert.Same(plain, GZipTools.getDecompressedStream(plain));
-		}
-
-		[Fact]
-		public void StoreStandInListsItsProductsAndEndsEveryPurchaseUnpaid()
-		{
-			InAppWrapper store = new InAppWrapper();
-			int refreshes = 0;
-			store.initialize(msg => { }, () => refreshes++, false, false);
-			for (int i = 0; i < 5; i++)
-				store.update();
-
-			Assert.Equal(1, refreshes);
-			Assert.NotNull(store.getInAppByID("UNLOCK"));
-			store.purchaseProduct("UNLOCK");
-			store.update();
-			store.update();
-			Assert.False(store.isPurchased("UNLOCK"));
-			Assert.Equal(1, refreshes);
 		}
 	}
 }

@@ -191,9 +191,8 @@ namespace Snippets
 		// Si retorna null, és que no n'hi ha cap disponible.
 		public string getFirstAvailableOf(string baseText)
 		{
-			// The prefix is lowercased, so the generated IDs only match lowercased purchase
-			// entries. A number counts only if it is unbought and also present in the manual list.
-			baseText = baseText.ToLower();
+			// IDs keep the case the store reports, which isPurchased compares; the manual list is
+			// looked up without case. A number counts only if it is unbought and also in that list.
 			for (int i=0; i<99; i++)
 			{
 				string movem = String.Format("{0}.{1}",baseText,i);

@@ -160,6 +160,10 @@ namespace TordeNo.Menu
 			if (showExtraGames)
 				AdiButton1.drawButton("ourGames", "OUR GAMES", g.guiSpriteBatch, 
 					g.guiWidth/2, firstButton + i++*width);
+
+			// The way into the store (MenuStore), below the other buttons.
+			AdiButton1.drawButton("removeAds", "REMOVE ADS", g.guiSpriteBatch,
+				g.guiWidth/2, firstButton + i++*width);
 		}
 
 		public static void drawBackground()
