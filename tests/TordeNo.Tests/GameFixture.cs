@@ -14,6 +14,15 @@ namespace TordeNo.Tests
 	{
 		internal XNAMain game;
 
+		/// <summary>
+		/// The game's network thread talks to this machine only, on a port where nothing listens.
+		/// </summary>
+		[System.Runtime.CompilerServices.ModuleInitializer]
+		internal static void pointTheServerAtThisMachine()
+		{
+			Environment.SetEnvironmentVariable("TORDENO_SERVER", "http://127.0.0.1:9/");
+		}
+
 		public GameFixture()
 		{
 			FileIO.documentsRoot = Directory.CreateTempSubdirectory("tordeno").FullName + "/";

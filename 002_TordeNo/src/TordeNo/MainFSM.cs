@@ -104,6 +104,8 @@ namespace TordeNo
 			{
 				case FSMStatus.FSM_FIRST_LOAD:
 					Initialization.initialize();
+					// The first HELLO; OnActivated sends it again after 180 minutes.
+					NetSend.hello();
 					secondLoad = ThreadLoading.secondLoadObject().GetEnumerator();
 					g.status = FSMStatus.FSM_SECOND_LOAD;
 					break;

@@ -21,8 +21,14 @@ namespace TordeNo.Networking
             restartIfNotRunning();
         }
 
+        /// <summary>
+        /// Starts runThread when none runs, also after a deactivation ended it.
+        /// </summary>
         public static void restartIfNotRunning()
         {
+            if(thread != null) return;
+            thread = new KThread(runThread);
+            thread.Start();
         }
 
         private static void runThread()
@@ -97,8 +103,14 @@ namespace TordeNo.Networking
         private static Encryption encrypt = new Encryption();
 
         private static string password = "ENCRYPTION_PASSWORD";
+        /// <summary>
+        /// The game server; the TORDENO_SERVER setting points it elsewhere, such as at the
+        /// stand-in server of stubs/ on this machine.
+        /// </summary>
+        private static readonly string serverAddress =
+            Environment.GetEnvironmentVariable("TORDENO_SERVER") ?? "http://online.gameserver.example/";
         private static readonly string webServiceAddress =
-            string.Format("http://online.gameserver.example/duckman/{0}/v{1}/", PlatformInfo.getPlatformSmallName(), 1);
+            string.Format(serverAddress + "duckman/{0}/v{1}/", PlatformInfo.getPlatformSmallName(), 1);
 
         private static int errorCount = 0;
 
@@ -190,7 +202,7 @@ namespace TordeNo.Networking
             string url;
 
             if (nm.phpFile.StartsWith("http://")) url = nm.phpFile;
-            else        url = "http://online.gameserver.example/" + nm.phpFile;
+            else        url = serverAddress + nm.phpFile;
 
             //now, to something the webserver gets as argument.
             System.Net.HttpWebRequest request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(url);
