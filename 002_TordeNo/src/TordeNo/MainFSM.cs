@@ -97,12 +97,35 @@ namespace TordeNo
 				g.backPressed = true;
 		}
 
+		/// <summary>
+		/// The banner manager, with the stand-in banner provider, and the interstitials, with the
+		/// game's own ads; until the server's HELLO names others, the default configurations name
+		/// these.
+		/// </summary>
+		void createAdManagers()
+		{
+			g.cfg.adCfg.setDefaultAdvertString("adOrder 1:1\n");
+			g.cfg.intAdCfg.setDefaultAdvertString("intOrder 1:6\n");
+			g.dorrarenAdvertManager = new AdvertManager3(ref g.cfg.adCfg);
+			g.dorrarenAdvertManager.registerAdvertType(new BannerAdStandIn());
+			// GameClass leaves the top 80 rows free for the banner.
+			g.dorrarenAdvertManager.setAdvertPosition(new Rectangle((g.guiWidth - 728) / 2, 0, 728, 80));
+			g.intAdManager = new IntAdManager(ref g.cfg.intAdCfg);
+			g.intAdManager.registerAdvertType(new OwnAdsIntManager());
+		}
+
 		public void Update(TordeNoTime time)
 		{
 			readInput(time);
+			if (g.intAdManager != null)
+			{
+				g.dorrarenAdvertManager.update(time, !g.advertsShown);
+				g.intAdManager.update(time, !g.advertsShown);
+			}
 			switch (g.status)
 			{
 				case FSMStatus.FSM_FIRST_LOAD:
+					createAdManagers();
 					Initialization.initialize();
 					// The first HELLO; OnActivated sends it again after 180 minutes.
 					NetSend.hello();
@@ -135,6 +158,8 @@ namespace TordeNo
 						g.backPressed = false;
 						g.status = FSMStatus.FSM_MENU;
 						g.menuManager.getCurrentMenu().gotFocusFromBack();
+						if (g.advertsShown)
+							g.intAdManager.maybeDisplayAd();
 					}
 					break;
 			}
@@ -157,6 +182,9 @@ namespace TordeNo
 					break;
 				case FSMStatus.FSM_PLAYING:
 					g.game.draw(time);
+					GTools.beginGuiSpriteBatch();
+					g.dorrarenAdvertManager.draw(time, !g.advertsShown);
+					g.guiSpriteBatch.End();
 					break;
 			}
 		}
