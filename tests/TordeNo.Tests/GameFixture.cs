@@ -40,6 +40,17 @@ namespace TordeNo.Tests
 			return condition();
 		}
 
+		/// <summary>
+		/// Starts a level of world 1 as its menu slot does, and runs its first frame.
+		/// </summary>
+		internal void play(int level)
+		{
+			g.currentWorld = 0;
+			g.currentSubLevel = level - 1;
+			g.mainFSM.initGame();
+			game.RunOneFrame();
+		}
+
 		public void Dispose()
 		{
 			game.Dispose();

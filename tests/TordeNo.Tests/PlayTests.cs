@@ -17,14 +17,6 @@ namespace TordeNo.Tests
 			g.cfg.sfxVolume = 0;
 		}
 
-		void play(int level)
-		{
-			g.currentWorld = 0;
-			g.currentSubLevel = level - 1;
-			g.mainFSM.initGame();
-			fixture.game.RunOneFrame();
-		}
-
 		/// <summary>
 		/// Puts the duck-man at a spot of the level, in pixels, standing, and presses action.
 		/// </summary>
@@ -40,7 +32,7 @@ namespace TordeNo.Tests
 		[Fact]
 		public void ALevelLoadsItsMapObjectsAndSpriteSets()
 		{
-			play(3);
+			fixture.play(3);
 
 			Assert.Equal(new[] { 100, 10 }, g.map.layerList.Select(l => l.zValue));
 			Assert.Equal(80, g.map.layerList[0].sizeX);
@@ -58,7 +50,7 @@ namespace TordeNo.Tests
 		{
 			for (int time = 0; time < 2; time++)
 			{
-				play(1);
+				fixture.play(1);
 				g.ratsOut = g.nLevelDucks;
 				g.duckList.Clear();
 				Assert.True(fixture.runUntil(() => g.status == FSMStatus.FSM_MENU, 200));
@@ -70,7 +62,7 @@ namespace TordeNo.Tests
 		[Fact]
 		public void LosingTheLastLifeOnSpikesEndsTheLevel()
 		{
-			play(5);
+			fixture.play(5);
 			g.krusty.life = 1;
 			g.krusty.x = 240 * 256;
 
@@ -82,11 +74,11 @@ namespace TordeNo.Tests
 		[Fact]
 		public void ASwitchRemovesItsDoorAndABombClearsTheWallBesideIt()
 		{
-			play(2);
+			fixture.play(2);
 			actAt(480, 256);
 			Assert.DoesNotContain(g.gameObjectList, o => o.objType == ObjectType.DOOR_BLUE);
 
-			play(3);
+			fixture.play(3);
 			actAt(344, 240);
 			Assert.Contains(g.gameObjectList, o => o.objType == ObjectType.BOMB && (o.nSeq == 1 || o.nSeq == 2));
 			Assert.True(fixture.runUntil(() => g.map.layerList[0].getTileAt(44, 24).bmpID == 255, 300));
@@ -97,7 +89,7 @@ namespace TordeNo.Tests
 		[Fact]
 		public void TheShopSellsItsItemOnlyForEnoughCoins()
 		{
-			play(4);
+			fixture.play(4);
 			g.money = 2;
 			actAt(392, 256);
 			Assert.True(g.shopMode);

@@ -17,14 +17,6 @@ namespace TordeNo.Tests
 			g.progress = new GameProgress();
 		}
 
-		void play(int level)
-		{
-			g.currentWorld = 0;
-			g.currentSubLevel = level - 1;
-			g.mainFSM.initGame();
-			fixture.game.RunOneFrame();
-		}
-
 		/// <summary>
 		/// Pauses, lets the menu draw its buttons, and taps SOLUTION.
 		/// </summary>
@@ -41,7 +33,7 @@ namespace TordeNo.Tests
 		public void ASolutionSpendsOneHintOnceAndNoneAreLeftAfterTheLast()
 		{
 			g.cfg.gameHints = 1;
-			play(2);
+			fixture.play(2);
 			askForSolution();
 			Assert.True(ReplayHelper.isReplayModeActive());
 			Assert.Equal(0, GTools.getRemainingHints());
@@ -50,7 +42,7 @@ namespace TordeNo.Tests
 			Assert.True(ReplayHelper.isReplayModeActive());
 			Assert.Equal(0, GTools.getRemainingHints());
 
-			play(3);
+			fixture.play(3);
 			askForSolution();
 			Assert.False(ReplayHelper.isReplayModeActive());
 			Assert.False(GTools.isLevelSolutionPurchased(3));
@@ -60,7 +52,7 @@ namespace TordeNo.Tests
 		[Fact]
 		public void ASolutionFileReplayedFinishesItsLevel()
 		{
-			play(1);
+			fixture.play(1);
 			Assert.True(ReplayHelper.loadFromFile());
 			ReplayHelper.startReplay();
 			fixture.game.IsFixedTimeStep = false;
