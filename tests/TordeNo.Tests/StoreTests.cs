@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Sce.PlayStation.Core.Services;
 using Snippets;
 using Xunit;
@@ -8,15 +7,11 @@ namespace TordeNo.Tests
 	[Collection("game state")]
 	public class StoreTests
 	{
-		public StoreTests()
+		public StoreTests(GameFixture fixture)
 		{
 			g.cfg = new GameConfig();
 			g.inAppManager = new InAppWrapper();
-			g.inAppManager.initialize(InAppHelper.inAppErrorCallback, InAppHelper.inAppStatusChanged, false, false);
-			List<ManualInAppInfo> products = new List<ManualInAppInfo>();
-			foreach (string id in new[] { "UNLOCK", "hint5.0", "hint5.1", "hint5.2", "hintInf.0" })
-				products.Add(new ManualInAppInfo { productID = id });
-			g.inAppManager.setProductListIDs(products);
+			g.mainFSM.initializeStore();
 			update();
 		}
 

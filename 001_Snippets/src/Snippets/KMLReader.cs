@@ -133,7 +133,15 @@ namespace Snippets
 
 		public bool readBool()
 		{
-			string str = readString().Trim();
+			return parseBool(readString());
+		}
+
+		/// <summary>
+		/// "1" or "true", in any case, is true; anything else false.
+		/// </summary>
+		internal static bool parseBool(string str)
+		{
+			str = str.Trim();
 			return str == "1" || str.Equals("true", StringComparison.OrdinalIgnoreCase);
 		}
 

@@ -84,10 +84,7 @@ namespace Snippets
 		public bool getBool(string name, bool def)
 		{
 			string str = getString(name, null);
-			if (str == null)
-				return def;
-			str = str.Trim();
-			return str == "1" || str.ToLowerInvariant() == "true";
+			return str == null ? def : KMLReader.parseBool(str);
 		}
 
 		/// <summary>

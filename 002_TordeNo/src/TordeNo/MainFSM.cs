@@ -47,6 +47,14 @@ namespace TordeNo
 			g.gameSpriteBatch = new SpriteBatch(g.GraphicsDevice);
 			GestureManager.setGUITransformationParameters(0, 0, (float)g.guiWidth / g.screenWidth, (float)g.guiHeight / g.screenHeight);
 
+			initializeStore();
+		}
+
+		/// <summary>
+		/// Starts the store with the products the menus ask for.
+		/// </summary>
+		public void initializeStore()
+		{
 			g.inAppManager.initialize(InAppHelper.inAppErrorCallback, InAppHelper.inAppStatusChanged, g.cfg.iapLogErrors, g.cfg.iapLogAll);
 			List<ManualInAppInfo> products = new List<ManualInAppInfo>();
 			foreach (string id in new string[] { "UNLOCK", "hint5.0", "hint5.1", "hint5.2", "hintInf.0" })
