@@ -319,8 +319,19 @@ namespace Snippets
             return res & 0x00ffffff;
         }
 
+        /// <summary>
+        /// Opens the link the way the system opens one; on Linux .NET hands it to xdg-open.
+        /// </summary>
         public static void openBrowser(string url)
         {
+            try
+            {
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(url) { UseShellExecute = true });
+            }
+            catch (Exception e)
+            {
+                NetSend.logCrash("Warning: Error opening " + url + ": " + e.Message);
+            }
         }
 
         public static void rateGame(string appID = "")

@@ -123,10 +123,10 @@ namespace TordeNo.Menu
 				showUnlockGame=false;
 
 			// Buttons.
-			buttonSpacing = 3;
-			// The container height scales with the button count out of 4: three buttons draw it at
-			// 3/4 height.
-			if (showExtraGames) buttonSpacing=4f;
+			buttonSpacing = 4;
+			// The container height scales with the button count out of 4: the four buttons, REMOVE
+			// ADS among them, draw it at full height.
+			if (showExtraGames) buttonSpacing=5f;
 
 			int heightAboveTop = 12;
 			g.guiSpriteBatch.Draw(g.ui.mainMenuContainer, 
