@@ -50,10 +50,10 @@ namespace TordeNo {
 			Vector2 vdst;
 
 			if (status == 0) {
-				vdst = g.game.gameToScreen(new Vector2(475, 250));
+				vdst = g.game.gameToScreen(new Vector2(475, 250), true);
 				drawArrow(vdst);
 
-				vdst = g.game.gameToScreen(new Vector2(475, 275));
+				vdst = g.game.gameToScreen(new Vector2(475, 275), true);
 				if (flashingTextActive()) {
 					g.ingameFont.print(g.gameSpriteBatch, (int)vdst.X, (int)vdst.Y, "WALK OVER", PrintFlags.Scale);
 					g.ingameFont.print(g.gameSpriteBatch, (int)vdst.X, (int)vdst.Y + 16, "THIS BLOCK", PrintFlags.Scale);
@@ -61,30 +61,30 @@ namespace TordeNo {
 			}
 
 			if (status == 1) {
-				vdst = g.game.gameToScreen(new Vector2(462, 315));
+				vdst = g.game.gameToScreen(new Vector2(462, 315), true);
 				drawArrow(vdst, 1.3f);
 
-				vdst = g.game.gameToScreen(new Vector2(422, 305));
+				vdst = g.game.gameToScreen(new Vector2(422, 305), true);
 				if (flashingTextActive()) {
 					g.ingameFont.print(g.gameSpriteBatch, (int)vdst.X, (int)vdst.Y, "DROP BLOCK", PrintFlags.Scale);
 					g.ingameFont.print(g.gameSpriteBatch, (int)vdst.X, (int)vdst.Y + 16, "HERE", PrintFlags.Scale);
 				}
 
-				vdst = g.game.gameToScreen(new Vector2(602, 335));
+				vdst = g.game.gameToScreen(new Vector2(602, 335), true);
 				drawArrow(vdst, 0.5f);
 
 				// This also sets defaultFont, so it does not change the size of the DUCK EXIT
 				// text.
 				g.defaultFont.setScale(0.5f, 0.5f);
-				vdst = g.game.gameToScreen(new Vector2(602, 325));
+				vdst = g.game.gameToScreen(new Vector2(602, 325), true);
 				g.ingameFont.print(g.gameSpriteBatch, (int)vdst.X, (int)vdst.Y, "DUCK EXIT", PrintFlags.Scale);
 			}
 
 			if (status == 2) {
-				vdst = g.game.gameToScreen(new Vector2(342, 255));
+				vdst = g.game.gameToScreen(new Vector2(342, 255), true);
 				drawArrow(vdst, 1f, true);
 
-				vdst = g.game.gameToScreen(new Vector2(422, 285));
+				vdst = g.game.gameToScreen(new Vector2(422, 285), true);
 				if (flashingTextActive()) {
 					g.ingameFont.print(g.gameSpriteBatch, (int)vdst.X, (int)vdst.Y, "GO BACK", PrintFlags.Scale);
 					g.ingameFont.print(g.gameSpriteBatch, (int)vdst.X, (int)vdst.Y + 16, "TO START", PrintFlags.Scale);
@@ -107,30 +107,30 @@ namespace TordeNo {
 			}
 			g.ingameFont.setScale(0.7f, 0.7f);
 
-			Vector2 vtopLeft = g.game.gameToScreen(new Vector2(442, 365));
-			Vector2 vbottomRight = g.game.gameToScreen(new Vector2(582, 455));
+			Vector2 vtopLeft = g.game.gameToScreen(new Vector2(442, 365), true);
+			Vector2 vbottomRight = g.game.gameToScreen(new Vector2(582, 455), true);
 			RectangleDrawer.draw(g.gameSpriteBatch, new Rectangle((int)vtopLeft.X, (int)vtopLeft.Y, (int)(vbottomRight.X - vtopLeft.X), (int)(vbottomRight.Y - vtopLeft.Y)), Color.Black, -1f);
 
 			Vector2 vdst;
 			if (status == 0) {
-				vdst = g.game.gameToScreen(new Vector2(447, 375));
+				vdst = g.game.gameToScreen(new Vector2(447, 375), true);
 				g.ingameFont.print(g.gameSpriteBatch, (int)vdst.X, (int)vdst.Y, "MAKE A ", PrintFlags.Scale);
 				g.ingameFont.print(g.gameSpriteBatch, (int)vdst.X, (int)vdst.Y + 16, "LADDER:", PrintFlags.Scale);
 			}
 
 			if (status == 1) {
-				vdst = g.game.gameToScreen(new Vector2(447, 375));
+				vdst = g.game.gameToScreen(new Vector2(447, 375), true);
 				g.ingameFont.print(g.gameSpriteBatch, (int)vdst.X, (int)vdst.Y, "1 - WALK TO", PrintFlags.Scale);
 				g.ingameFont.print(g.gameSpriteBatch, (int)vdst.X, (int)vdst.Y + 16, "THE EDGE", PrintFlags.Scale);
 			}
 
 			if (status == 2) {
-				vdst = g.game.gameToScreen(new Vector2(447, 375));
+				vdst = g.game.gameToScreen(new Vector2(447, 375), true);
 				g.ingameFont.print(g.gameSpriteBatch, (int)vdst.X, (int)vdst.Y, "2 - DROP", PrintFlags.Scale);
 				g.ingameFont.print(g.gameSpriteBatch, (int)vdst.X, (int)vdst.Y + 16, "THE BLOCK", PrintFlags.Scale);
 			}
 
-			vdst = g.game.gameToScreen(new Vector2(547, 450));
+			vdst = g.game.gameToScreen(new Vector2(547, 450), true);
 			g.mspMan.render(g.gameSpriteBatch, gt.getObjectsMSP(), 0, (int)vdst.X, (int)vdst.Y, 0);
 
 			// In step 2 the figure is drawn 16 units higher, on top of the extra block drawn at
@@ -140,10 +140,10 @@ namespace TordeNo {
 				h -= 16;
 
 			if (status == 2) {
-				vdst = g.game.gameToScreen(new Vector2(563, 434));
+				vdst = g.game.gameToScreen(new Vector2(563, 434), true);
 				g.mspMan.render(g.gameSpriteBatch, gt.getObjectsMSP(), 0, (int)vdst.X, (int)vdst.Y, 0);
 			}
-			vdst = g.game.gameToScreen(new Vector2(559, h));
+			vdst = g.game.gameToScreen(new Vector2(559, h), true);
 			g.mspMan.render(g.gameSpriteBatch, g.krustyAnimation, 0, (int)vdst.X, (int)vdst.Y, 0);
 		}
 
@@ -171,27 +171,27 @@ namespace TordeNo {
 
 			g.defaultFont.setScale(0.7f, 0.7f);
 			if (status == 0) {
-				vdst = g.game.gameToScreen(new Vector2(205, 330));
+				vdst = g.game.gameToScreen(new Vector2(205, 330), true);
 				drawArrow(vdst, 1f, true);
-				vdst = g.game.gameToScreen(new Vector2(305, 360));
+				vdst = g.game.gameToScreen(new Vector2(305, 360), true);
 				if (flashingTextActive()) {
 					g.ingameFont.print(g.gameSpriteBatch, (int)vdst.X, (int)vdst.Y, "BRING THE", PrintFlags.Scale);
 					g.ingameFont.print(g.gameSpriteBatch, (int)vdst.X, (int)vdst.Y + 16, "DUCKS HERE", PrintFlags.Scale);
 				}
 			}
 			if (status == 1) {
-				vdst = g.game.gameToScreen(new Vector2(205, 330));
+				vdst = g.game.gameToScreen(new Vector2(205, 330), true);
 				drawArrow(vdst, 1f, true);
-				vdst = g.game.gameToScreen(new Vector2(305, 360));
+				vdst = g.game.gameToScreen(new Vector2(305, 360), true);
 				if (flashingTextActive()) {
 					g.ingameFont.print(g.gameSpriteBatch, (int)vdst.X, (int)vdst.Y, "GRAB THE ", PrintFlags.Scale);
 					g.ingameFont.print(g.gameSpriteBatch, (int)vdst.X, (int)vdst.Y + 16, "BOMB", PrintFlags.Scale);
 				}
 			}
 			if (status == 2) {
-				vdst = g.game.gameToScreen(new Vector2(522, 435));
+				vdst = g.game.gameToScreen(new Vector2(522, 435), true);
 				drawArrow(vdst);
-				vdst = g.game.gameToScreen(new Vector2(442, 425));
+				vdst = g.game.gameToScreen(new Vector2(442, 425), true);
 				if (flashingTextActive()) {
 					g.ingameFont.print(g.gameSpriteBatch, (int)vdst.X, (int)vdst.Y, "DROP & ACTIVATE ", PrintFlags.Scale);
 					g.ingameFont.print(g.gameSpriteBatch, (int)vdst.X, (int)vdst.Y + 16, "THE BOMB ", PrintFlags.Scale);
