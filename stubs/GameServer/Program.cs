@@ -1,7 +1,7 @@
 // Stand-in for the game's online server, which is not here. It listens on 127.0.0.1 only,
 // decrypts each request with the game's own Encryption, reads it with the game's KML classes,
 // prints the action, and answers as NetTools reads the replies: HELLO with an id for the player,
-// the server's clock and the advert configurations, SET_NAME and SET_COUNTRY with "OK" replies, and "OK" to the logs.
+// the server's clock and the advert configurations, and "OK" to the logs.
 // Start: dotnet run --project stubs/GameServer [-- port]   (port 8080 by default)
 using System;
 using System.Collections.Generic;
@@ -73,10 +73,6 @@ namespace GameServer
 					writer.writeProperty("adList", "adOrder 1:1\n");
 					writer.writeProperty("intList", "time 2:90\nmethod 1:1\nintOrder 1:6\nint6ch 3:100\n");
 					return writer.getOutputBuffer().ToArray();
-				case "SET_NAME":
-					return Encoding.UTF8.GetBytes("OK 1 0");
-				case "SET_COUNTRY":
-					return Encoding.UTF8.GetBytes("OK 1 " + fields.GetValueOrDefault("newCountry", ""));
 				default:
 					return Encoding.UTF8.GetBytes("OK");
 			}

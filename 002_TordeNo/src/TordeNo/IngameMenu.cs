@@ -24,7 +24,7 @@ namespace TordeNo
 				return;
 			if (!g.pauseMode)
 			{
-				// Only a tap pauses: the pad's X, which picks a menu option, jumps while playing.
+				// Back or a tap on the pause button pauses; the pad's X, which picks a menu option, jumps while playing.
 				bool tapped = false;
 				foreach (GestureSample ges in GestureManager.gestureList)
 					tapped |= ges.GestureType == GestureType.Tap && pauseButtonPlace.Contains(ges.Position);
