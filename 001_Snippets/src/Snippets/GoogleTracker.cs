@@ -123,7 +123,7 @@ namespace Snippets
 						str+=String.Format("&t={0}","appview");
 						
 						// cd carries the screen name for the appview hit.
-						str+=String.Format("&cd={0}",pageName);
+						str+=String.Format("&cd={0}",Uri.EscapeDataString(pageName));
 						
 						/*
 						Application Version.
@@ -219,10 +219,10 @@ namespace Snippets
 						* ea is the event action
 						* el is an event label, which is optional
 						*/
-						str+=String.Format("&ec={0}",category);
-						str+=String.Format("&ea={0}",action);
+						str+=String.Format("&ec={0}",Uri.EscapeDataString(category));
+						str+=String.Format("&ea={0}",Uri.EscapeDataString(action));
 						// label defaults to "", so el is always sent, possibly empty.
-						str+=String.Format("&el={0}",label);
+						str+=String.Format("&el={0}",Uri.EscapeDataString(label));
 
 						/*
 						Application Version.

@@ -66,8 +66,8 @@ namespace Snippets
 			// msg is base64 converted to prevent messing up things in UTF-8 conversion
 			msg=String.Format("userID {0}\ntimestamp{1}\n{2}",this.userID,ServerTime.getServerTimeAsSQLString(),msg);
 			byte[] msgAsb64=System.Text.Encoding.UTF8.GetBytes(msg);
-			// The whole message is sent as UTF-8 bytes encoded in Base64 in the data query value.
-			string str=Convert.ToBase64String(msgAsb64);
+			// The whole message is sent as UTF-8 bytes encoded in Base64, escaped for the data query value.
+			string str=Uri.EscapeDataString(Convert.ToBase64String(msgAsb64));
 			
 			// b is always 0, and os comes from osVersion, which stays "0".
 			string url = String.Format(webServiceAddress+"?p={0}&g={1}&v={2}&os={3}&b=0&data={4}",platform,gameID,version,osVersion,str);
