@@ -64,6 +64,12 @@ namespace TordeNo.Tests
 			manager.resetAdvertCounters();
 			manager.displayAd();
 			Assert.Equal(2, provider.displayed);
+
+			g.ownAdsControl = null;
+			IntAdManager unconfigured = new IntAdManager(ref cfg);
+			unconfigured.registerAdvertType(new OwnAdsIntManager());
+			unconfigured.maybeDisplayAd();
+			Assert.NotNull(g.ownAdsControl);
 			g.ownAdsControl = null;
 		}
 

@@ -48,6 +48,9 @@ namespace TordeNo.Tests
 			Assert.Same(packed, GZipTools.getCompressedStream(packed));
 			Assert.Equal(plain.ToArray(), GZipTools.getDecompressedStream(packed).ToArray());
 			Assert.Same(plain, GZipTools.getDecompressedStream(plain));
+			MemoryStream broken = new MemoryStream(new byte[] { 31, 139, 8, 0, 0, 0, 0, 0, 0, 3, 7, 0, 0 });
+			Assert.Same(broken, GZipTools.getDecompressedStream(broken));
+			Assert.True(GZipTools.isCompressedStream(broken));
 		}
 	}
 }

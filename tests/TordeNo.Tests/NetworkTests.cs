@@ -42,6 +42,7 @@ namespace TordeNo.Tests
 			Assert.Equal(1234, g.cfg.onlineID);
 			Assert.True(ServerTime.isServerTimeSet());
 			Assert.Equal(2026, ServerTime.getServerTime().Year);
+			Assert.True(NetTools.processInmenuMessage(new NetMessage { dataType = "HELLO" }));
 		}
 
 		static int savedMessagesOf(string dataType)
@@ -64,6 +65,7 @@ namespace TordeNo.Tests
 
 			GameStorage.loadNetworkThreadData();
 			Assert.Equal(2, savedMessagesOf("SET_NAME"));
+			Assert.False(NetTools.processInmenuMessage(new NetMessage { dataType = "SET_NAME", response = Encoding.UTF8.GetBytes("ERROR") }));
 		}
 	}
 }

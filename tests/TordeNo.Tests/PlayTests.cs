@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using Microsoft.Xna.Framework;
 using Snippets;
 using Xunit;
 
@@ -43,6 +44,12 @@ namespace TordeNo.Tests
 			Assert.NotNull(g.explosionableTileArray);
 			Assert.Equal(10, g.krustyAnimation.seqList.Count);
 			Assert.Equal(40, g.objects3Anim.spriteList.Count);
+
+			g.map.layerList[0].speedX = g.map.layerList[0].speedY = 65535;
+			fixture.game.RunOneFrame();
+			Color[] screen = new Color[g.screenWidth * g.screenHeight];
+			g.GraphicsDevice.GetBackBufferData(screen);
+			Assert.NotEqual(screen[300 * g.screenWidth + 480], screen[480 * g.screenWidth + 480]);
 		}
 
 		[Fact]

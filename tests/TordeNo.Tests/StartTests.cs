@@ -25,6 +25,17 @@ namespace TordeNo.Tests
 			Assert.Equal(960, g.guiWidth);
 		}
 
+		[Fact]
+		public void TheFontKnowsItsCharactersAndWrapsEveryWord()
+		{
+			Assert.True(g.ingameFont.allCharactersPrintable("PLAY"));
+			Assert.False(g.ingameFont.allCharactersPrintable("PLAY\u4e00"));
+
+			int oneWord = (int)g.ingameFont.getTextWidth("WORD", PrintFlags.Scale, Vector2.One) + 1;
+			Assert.Equal(new[] { "WORD", "WORD" }, g.ingameFont.splitText("WORD  WORD", oneWord, Vector2.One));
+			Assert.Equal(new[] { "A", "", "B" }, g.ingameFont.splitText("A\n\nB", 500, Vector2.One));
+		}
+
 		static void tap(GenericMenu menu, Point where)
 		{
 			menu.Draw(g.tordeNoTime);

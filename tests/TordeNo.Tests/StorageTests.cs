@@ -39,6 +39,8 @@ namespace TordeNo.Tests
 			Assert.Equal(0.33f, g.cfg.musicVolume);
 			Assert.Equal(new[] { 3 }, g.cfg.purchasedLevelList);
 			Assert.Equal(4, g.progress.beatenLevels);
+			Assert.True(FileIO.eraseLocalFile("commonData.kml"));
+			Assert.False(FileIO.localFileExists("commonData.kml"));
 		}
 
 		[Fact]

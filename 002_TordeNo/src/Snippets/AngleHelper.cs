@@ -87,17 +87,16 @@ namespace Snippets
             Vector2 res = new Vector2
             {
                 X = (float)(v.X * Math.Cos(angle) + v.Y * Math.Sin(angle) ),
-                Y = (float)(v.X * Math.Sin(angle) - v.Y * Math.Cos(angle) )
+                Y = (float)(v.Y * Math.Cos(angle) - v.X * Math.Sin(angle) )
             };
 
-            // With angle 0, (1,2) maps to (1,-2), so Y is negated as well as rotated.
             return res;
         }
         /*El complejo equivalente
 
 
           x' = x * cosH + y * sinH
-          y' = x * sinH - y * cosH
+          y' = y * cosH - x * sinH
         
  
         sea z0 en el plano complejo y rotamos hacia el sentido de las agujas del reloj

@@ -24,12 +24,12 @@ namespace Snippets
         }
 
         /// <summary>
-        /// Without a debugger it breaks and reports nothing. With one, the first four exceptions
+        /// With a debugger it breaks and reports nothing. Without one, the first four exceptions
         /// are reported as handled and the fifth triggers exit, returning false.
         /// </summary>
         static bool handleException(Exception e, string str = "")
         {
-            if (!Debugger.IsAttached){
+            if (Debugger.IsAttached){
                 Debugger.Break();
                 return true;
             }

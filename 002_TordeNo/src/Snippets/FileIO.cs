@@ -99,15 +99,11 @@ namespace Snippets
             }
         }
 
-        /// <summary>
-        /// Unlike the other local helpers, the path is used as given, without the /Documents
-        /// prefix.
-        /// </summary>
         public static bool eraseLocalFile(String fn)
         {
             try
             {
-                File.Delete(fn);
+                File.Delete(documentsRoot+fn);
                 return true;
             }
             catch (Exception e)

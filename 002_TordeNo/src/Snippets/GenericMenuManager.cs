@@ -36,8 +36,6 @@ namespace Snippets
         /// </summary>
         public void replaceMenu(GenericMenu menu)
         {
-            if (currentMenu >= GenericMenuManager.MaxStackedMenus) return;
-
             currentMenu--;
             menuStack[currentMenu++] = menu;
             menu.Initialize();

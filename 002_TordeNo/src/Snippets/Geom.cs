@@ -17,8 +17,8 @@ namespace Snippets
         /// <returns>Distance between point and ray</returns>
         public static float? pointRayDistance(Vector3 point, Ray ray)
         {
-            // Returns null when the ray does not reach the plane built through the point's length
-            // along the ray direction.
+            // Returns null when the ray does not reach the plane through the point normal to the
+            // ray, that is when the point lies behind the ray's origin.
             float? distance;
             //Normalize just in case
             Vector3 rayDirection = ray.Direction;
@@ -26,9 +26,9 @@ namespace Snippets
             // units.
             rayDirection.Normalize();
             //Rotate our plane so it's always normal to our ray
-            Plane testPlane = new Plane(-rayDirection, point.Length());
+            Plane testPlane = new Plane(-rayDirection, Vector3.Dot(rayDirection, point));
             //Our ray will intersect at one point
-            distance = ray.Intersects(testPlane);
+            distance = new Ray(ray.Position, rayDirection).Intersects(testPlane);
 
             if (distance == null)
                 return null;

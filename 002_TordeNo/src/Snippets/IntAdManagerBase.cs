@@ -265,7 +265,7 @@ namespace Snippets
         public void displayAd(bool exitAd = false)
         {
             if (g.cfg.noAdvertsPurchased) return;
-            if (!ownAdsIntManager.overrideOtherAds())
+            if (advertOrder != null && !ownAdsIntManager.overrideOtherAds())
             {
                 this.adShowCount++;
                 for (int i = 0; i < advertOrder.Count(); i++)
@@ -294,7 +294,8 @@ namespace Snippets
                     }
                 }
             }
-            // Reached when nothing was shown, or when our own ads must override the others.
+            // Reached when nothing was shown, when no order has been configured yet, or when our
+            // own ads must override the others.
             displayOwnAd(exitAd);
         }
 

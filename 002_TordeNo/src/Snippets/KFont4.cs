@@ -117,7 +117,7 @@ namespace Snippets
 			MemoryStream ms = FileIO.readContentFile(xmlName);
 			extractCharacterInformationFromFile(ms);
 
-			return true;
+			return charDict != null;
 		}
 	
 		public float print(SpriteBatch batch, float x, float y, String text)
@@ -418,9 +418,14 @@ namespace Snippets
 			while(true)
 			{
 				int index = getFittingIndex(text, width, textScale);
-				// Index 0 ends the loop, so text that starts with a separator at a cut stops the
-				// split early.
-				if (index == 0)
+				// A second space left at the start after a cut is dropped; a '\n' there gives an
+				// empty line. Only empty text ends the loop here.
+				if (index == 0 && text.StartsWith(" "))
+				{
+					text = text.Substring(1);
+					continue;
+				}
+				if (text.Length == 0)
 					break;
 				
 				String part = text.Substring(0, index);
@@ -620,17 +625,16 @@ namespace Snippets
 		}
 		
 		/// <summary>
-		/// For an unknown character this returns an empty CharacterInfo, not null, so the null
-		/// checks in callers never hit. Such characters get a zero-size rectangle.
+		/// Null for a character the font does not have, or before any glyph data is loaded.
 		/// </summary>
 		public CharacterInfo getCharacterInfo(char ch)
 		{
-            CharacterInfo result;
-            bool thereIs = charDict.TryGetValue(ch, out result);
+            CharacterInfo result = null;
+            bool thereIs = charDict != null && charDict.TryGetValue(ch, out result);
 
 			if (!thereIs)
 			{
-				return new CharacterInfo();
+				return null;
 			}
 			 
 			return result;
@@ -641,7 +645,7 @@ namespace Snippets
 			if (charDict == null)
 				return;
 			
-			// A delta set on an unknown character goes to a temporary object and has no effect.
+			// An unknown character has no info, so nothing is set for it.
 			CharacterInfo ci = getCharacterInfo(ch);
 				
 			if (ci == null)

@@ -160,24 +160,24 @@ namespace Snippets
 			if (verticalLimitIsTiled)
 			{
 				drawResizablePartTiled(batch, x, realY, rects[3].Width, hh, 3, color);
-				drawResizablePartTiled(batch, x + width - rects[2].Width, realY, rects[3].Width, hh, 5, color);
+				drawResizablePartTiled(batch, x + width - rects[2].Width, realY, rects[5].Width, hh, 5, color);
 			}
 			else
 			{
 				drawResizablePart(batch, x, realY, rects[3].Width, hh, 3, color);
-				drawResizablePart(batch, x + width - rects[2].Width, realY, rects[3].Width, hh, 5, color);
+				drawResizablePart(batch, x + width - rects[2].Width, realY, rects[5].Width, hh, 5, color);
 			}
 			
 			// limites superior e inferior horizontales
 			if (horizontalLimitIsTiled)
 			{
 				drawResizablePartTiled(batch, realX, y, wh, rects[0].Height, 1, color);
-				drawResizablePartTiled(batch, realX, y+height - rects[7].Height, wh, rects[0].Height, 7, color);				
+				drawResizablePartTiled(batch, realX, y+height - rects[7].Height, wh, rects[7].Height, 7, color);				
 			}
 			else
 			{
 				drawResizablePart(batch, realX, y, wh, rects[0].Height, 1, color);
-				drawResizablePart(batch, realX, y+height - rects[7].Height, wh, rects[0].Height, 7, color);				
+				drawResizablePart(batch, realX, y+height - rects[7].Height, wh, rects[7].Height, 7, color);				
 			}
 
 			// center

@@ -45,8 +45,8 @@ namespace Snippets
         }
 
         /// <summary>
-        /// Returns false for a null stream or an unparsable tree. Banners are appended, not
-        /// replaced, so reloading duplicates them.
+        /// Returns false for a null stream or an unparsable tree. Banners already held are
+        /// replaced by the ones read.
         /// </summary>
         public bool reloadOwnAdInformation(int currentGameID, string country, MemoryStream stream)
         {
@@ -61,6 +61,7 @@ namespace Snippets
                 return false;
             
             List<KMLTree> bannerList = tree.findAll("banner");
+            this.bannerList.Clear();
             foreach (KMLTree node in bannerList)
             {
             	loadElement(node);

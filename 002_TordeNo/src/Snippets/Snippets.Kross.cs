@@ -256,9 +256,9 @@ namespace Snippets
 				if ((name == "/macroSpriteList"))
 					return true;
 				if ((status == KMLReaderStatus.FileNotFound))
-					break;
+					return false;
 				if ((status == KMLReaderStatus.ERROR))
-					break;
+					return false;
 				switch (name)
 				{
 				case "seq":
@@ -288,7 +288,6 @@ namespace Snippets
 					break;
 				}
 			}
-			return true;
 		}
 	}
 	class SubSprite

@@ -302,7 +302,10 @@ namespace Snippets {
 				if (bloc.x + bloc.w - 8 == tileX * 8) conversionTableX[9] = 7; else conversionTableX[9] = 8; 
 				if (bloc.y == tileY * 8) conversionTableY[0] = 0; else conversionTableY[0] = -1;
 				if (bloc.y + bloc.h - 8 == tileY * 8) conversionTableY[9] = 7; else conversionTableY[9] = 8; 
-			} 
+			} else {
+				conversionTableX[0] = conversionTableY[0] = -1;
+				conversionTableX[9] = conversionTableY[9] = 8;
+			}
 		
 			for (int ty = 0; ty < 10; ty++) {
 				for (int tx = 0; tx < 10; tx++) {

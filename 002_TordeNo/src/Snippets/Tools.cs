@@ -476,7 +476,7 @@ namespace Snippets
         public static float[] toFloatArray(byte[] arr)
         {
             float[] fret = new float[arr.Length / sizeof(float)];
-            Buffer.BlockCopy(arr, 0, fret, 0, arr.Length);
+            Buffer.BlockCopy(arr, 0, fret, 0, fret.Length * sizeof(float));
             return fret;
         }
 

@@ -27,6 +27,7 @@ namespace Snippets
 			// The stream is rewound before and after reading, so callers always get it back at
 			// position 0.
 			ms.Seek(0,SeekOrigin.Begin);
+			Array.Clear(header,0,3);
 			ms.Read(header,0,3);
 			ms.Seek(0,SeekOrigin.Begin);
 			// The check requires the gzip magic bytes 31, 139 followed by method 8 (deflate).
@@ -73,7 +74,7 @@ namespace Snippets
 			try
 			{
 				ms.Seek(0,SeekOrigin.Begin);
-				using (var gs = new Ionic.Zlib.GZipStream(ms,Ionic.Zlib.CompressionMode.Decompress))
+				using (var gs = new Ionic.Zlib.GZipStream(ms,Ionic.Zlib.CompressionMode.Decompress,true))
 				{
 					gs.CopyTo(msRet);
 				}

@@ -64,14 +64,7 @@ namespace TordeNo
         foreach (EffectPass pass in effect.CurrentTechnique.Passes)
         {
             pass.Apply();            
-            SamplerState sampleState = new SamplerState();
-            sampleState.Filter = TextureFilter.Linear;
-            sampleState.MaxMipLevel = 0;
-            sampleState.AddressU = TextureAddressMode.Clamp;
-            sampleState.AddressV = TextureAddressMode.Clamp;
-            sampleState.AddressW = TextureAddressMode.Clamp;
-
-            gd.SamplerStates[0] = sampleState;
+            gd.SamplerStates[0] = SamplerState.LinearClamp;
             // Each triangle uses 3 vertices, e.g. 12 stored vertices draw 4 triangles.
             gd.DrawUserPrimitives(PrimitiveType.TriangleList, vertex, 0, currentVertex / 3);            
         }

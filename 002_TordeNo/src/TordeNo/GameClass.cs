@@ -312,7 +312,7 @@ namespace TordeNo
 
 			// does the layer scroll ?
 
-			int j = (int)(g.cameraPos.X * layer.speedY / 65536);
+			int j = (int)(g.cameraPos.X * layer.speedX / 65536);
 			int k = (int)(g.cameraPos.Y * layer.speedY / 65536);
 
 			// Parallax layers ignore the visible-range culling and draw every tile, because the
@@ -622,8 +622,8 @@ namespace TordeNo
 				}
 
 
-				// Only layers with non-parallax speed are drawn, through the vertex-buffer
-				// batches; the other layers are skipped on this path.
+				// Layers with non-parallax speed are drawn through the vertex-buffer batches;
+				// parallax layers tile by tile, through the game sprite batch.
 				if (g.map.layerList[i].speedX == 65536 && g.map.layerList[i].speedY == 65536)
 				{
 					g.GraphicsDevice.DepthStencilState = Microsoft.Xna.Framework.Graphics.DepthStencilState.None;
@@ -631,6 +631,9 @@ namespace TordeNo
 					renderOptimizedLayer(i, g.optimizedLayerList [i]);
 					continue;
 				}
+				GTools.beginGameSpriteBatch();
+				renderLayer(i);
+				g.gameSpriteBatch.End();
 			}
 
 

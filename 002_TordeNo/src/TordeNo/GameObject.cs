@@ -757,7 +757,7 @@ namespace TordeNo
                 }
                 else
                 {
-                    setSeq(Anim.Stay);
+                    setSeq(Anim.borde);
                     casiCaicCount = 0;
                 }
             }
@@ -1435,6 +1435,7 @@ namespace TordeNo
         bool checkTransportadorRates(int acabatDeDisparar)
         {
             List<TileListItem> tileList;
+            int entered = 0;
 
             // Horizontal entry is allowed when nothing was launched (-1) or after a side launch
             // (odd flyDir).
@@ -1444,12 +1445,12 @@ namespace TordeNo
                     if (dir > 0)
                     {
                         tileList = g.map.getTileList(x + width / 2, y - height - 0, RAT_SPEED * 2, height, false);
-                        transportadorHelper(tileList, 1);
+                        entered |= transportadorHelper(tileList, 1);
                     }
                     else if (dir < 0)
                     {
                         tileList = g.map.getTileList(x - width / 2 - RAT_SPEED - 1, y - height - 0, RAT_SPEED, height, false);
-                        transportadorHelper(tileList, 3);
+                        entered |= transportadorHelper(tileList, 3);
                     }
                 }
 
@@ -1459,13 +1460,13 @@ namespace TordeNo
                 if (lastVerticalEndTransporterUsed < g.currentLevelMilis - 200)
                 {
                     tileList = g.map.getTileList(x - RAT_SPEED / 16, y - 0, RAT_SPEED / 16 * 2, RAT_SPEED, false);
-                    transportadorHelper(tileList, 2);
+                    entered |= transportadorHelper(tileList, 2);
                 }
 
             tileList = g.map.getTileList(x - RAT_SPEED / 16, y - height - RAT_SPEED, RAT_SPEED / 16 * 2, RAT_SPEED, false);
-            transportadorHelper(tileList, 0);
+            entered |= transportadorHelper(tileList, 0);
 
-            return false;
+            return entered != 0;
         }
 
         void processaTransportRata()
@@ -1554,7 +1555,7 @@ namespace TordeNo
                     continue;
 
                 transportDir = (transportDir + 2) & 3;
-                if ((transportDir & 2) != 0)
+                if ((transportDir & 1) != 0)
                 {
                     if (transportDir == 3)
                         dir = -1;

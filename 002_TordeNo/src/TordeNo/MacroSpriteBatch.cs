@@ -69,9 +69,7 @@ namespace TordeNo
 
             if(flipX == true)
             {  
-              // When flipped, the source rectangle is also scaled by zoom, so with zoom other than
-              // 1 a different region of the texture is sampled than in the unflipped case.
-              spriteBatch.Draw(tex,  new Rectangle(xSubPos, ySubPos, (int)(subspr.w * zoom), (int)(subspr.h * zoom)), new Rectangle(subspr.x,subspr.y,(int)(subspr.w * zoom), (int)(subspr.h * zoom)),col,0, Vector2.Zero , SpriteEffects.FlipHorizontally, 0);
+              spriteBatch.Draw(tex,  new Rectangle(xSubPos, ySubPos, (int)(subspr.w * zoom), (int)(subspr.h * zoom)), new Rectangle(subspr.x,subspr.y,subspr.w,subspr.h),col,0, Vector2.Zero , SpriteEffects.FlipHorizontally, 0);
             }
             else
             {

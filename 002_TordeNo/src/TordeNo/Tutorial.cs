@@ -45,7 +45,7 @@ namespace TordeNo {
 				if (g.allRatsOut && g.duckList.Count == 0)
 					status = 2;
 
-			// This sets defaultFont, but the text here is printed with ingameFont.
+			// defaultFont is ingameFont, which prints the text here.
 			g.defaultFont.setScale(0.7f, 0.7f);
 			Vector2 vdst;
 
@@ -73,8 +73,7 @@ namespace TordeNo {
 				vdst = g.game.gameToScreen(new Vector2(602, 335), true);
 				drawArrow(vdst, 0.5f);
 
-				// This also sets defaultFont, so it does not change the size of the DUCK EXIT
-				// text.
+				// The DUCK EXIT text is drawn at half size.
 				g.defaultFont.setScale(0.5f, 0.5f);
 				vdst = g.game.gameToScreen(new Vector2(602, 325), true);
 				g.ingameFont.print(g.gameSpriteBatch, (int)vdst.X, (int)vdst.Y, "DUCK EXIT", PrintFlags.Scale);

@@ -87,9 +87,10 @@ namespace TordeNo.Gui
 			int posx = 512/2 - sizex/2;
 			int posy = 44 + 4 + nMe * separation;
 			
-			AssetContainer.spriteBatch.Draw(tex,new Rectangle(posx - 12,posy,16,32),Color.White);
+			AssetContainer.spriteBatch.Draw(tex,new Rectangle(posx - 12,posy,16,32),
+			                                new Rectangle(0,0,16,32),Color.White);
 			// The right marker takes the 16x32 piece at x=48 of the bracket texture, and the left
-			// one the whole texture.
+			// one the piece at x=0.
 			AssetContainer.spriteBatch.Draw(tex,new Rectangle(posx+sizex - 16 + 13,posy,16,32),
 			                                new Rectangle(48,0,16,32),Color.White);
 		}

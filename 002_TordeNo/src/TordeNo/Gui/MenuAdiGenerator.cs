@@ -79,8 +79,7 @@ namespace TordeNo.Gui
 		public static void drawButtonShape(string menuID,Microsoft.Xna.Framework.Graphics.SpriteBatch spr,int x, int y,int width)
 		{
 			Microsoft.Xna.Framework.Graphics.Texture2D tex = g.ui.optionsLongButton;
-			// The texture is drawn at its own size, so the width argument is not used here.
-			Rectangle rect = new Rectangle(x,y,tex.Width, tex.Height);
+			Rectangle rect = new Rectangle(x,y,width, tex.Height);
 			// The picture is drawn 2 pixels larger each side, and the touch area a further 2, so
 			// touch is 4 pixels larger than the texture.
 			rect.Inflate(2,2);

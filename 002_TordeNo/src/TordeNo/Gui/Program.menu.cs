@@ -43,24 +43,24 @@ namespace TordeNo.Gui
 			RtMenuOption chosen = updatePad(pad, options);
 			if (chosen != null)
 				return chosen;
-			// When the highlight has arrived but no option is centred there (for example after the
-			// options moved or were rebuilt), it is retargeted to the nearest option over 250 ms.
+			// When the highlight has arrived but no option of its size is centred there (for
+			// example after the options moved or were rebuilt), it is retargeted to the nearest
+			// option over 250 ms.
 			if (vPos.isAtTarget()) {
 				RtMenuOption nearest = getNearestMenuItem(vPos.currentPosition, options);
 				if (nearest != null) {
 					Vector2 nearestV = nearest.vCenter;
-					if (vPos.currentPosition != nearestV) {
+					if (vPos.currentPosition != nearestV || vSize.getTarget() != nearest.vSize) {
 						vPos.setNewTarget(nearestV, 250);
 						vSize.setNewTarget(nearest.vSize, 250);
 					}
 				}
 			}
-			else {
-				// Both interpolators advance only while the position is still moving, so a size
-				// animation can stop partway if the position target is reached first.
+			else
 				vPos.update(g.tordeNoTime.milisThisFrame);
-				vSize.update(g.tordeNoTime.milisThisFrame);
-			}
+			// The size advances every frame, so it finishes even where the position is already
+			// at its target.
+			vSize.update(g.tordeNoTime.milisThisFrame);
 			return null;
 		}
 		static RtMenuOption getMenuOptionByName (List<RtMenuOption> options, string name)

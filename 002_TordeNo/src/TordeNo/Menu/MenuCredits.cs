@@ -62,6 +62,7 @@ namespace TordeNo.Menu
 			g.guiSpriteBatch.Draw(g.ui.creditsContainer, r, Color.White);
 
 			r.Inflate(2, 2);
+			InvisibleButton.place(key, g.guiSpriteBatch, r, false);
 			g.adiFont.setScale(0.55f);
 			g.adiFont.print(g.guiSpriteBatch, (g.guiWidth/2), yOption+18, text,
 				PrintFlags.Scale|PrintFlags.Centered);
@@ -71,8 +72,7 @@ namespace TordeNo.Menu
 		{
 			MenuGenerator.RtDraw();
 
-			// The key argument is not used when drawing; the "music" button id is handled only in
-			// Update.
+			// Each row is a button named by its key; only "music" is handled in Update.
 			if (debugCount < 10) {
 				outputOption("music", "Music: Harbor Lantern Sound", 0);
 				outputOption("", "Background art: Pell Orvin", 1);

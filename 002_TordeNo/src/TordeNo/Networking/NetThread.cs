@@ -158,7 +158,6 @@ namespace TordeNo.Networking
             System.Net.HttpWebRequest request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(svcAdd);
             request.Method = "GET";
 
-            System.Net.WebResponse response = null;
             IAsyncResult r = null;
 
             try {
@@ -172,21 +171,18 @@ namespace TordeNo.Networking
                     TimeSpan passed = DateTime.Now.Subtract(start);
                     if(passed.Seconds > 30) {
                         // Send timeout.
-                        response = request.EndGetResponse(r);
-                        response.Dispose();
+                        request.Abort();
                         return null;
                     }
                 }
 
-                System.Net.WebResponse webResponse = request.EndGetResponse(r);
                 byte[] read;
+                using(System.Net.WebResponse webResponse = request.EndGetResponse(r))
                 using(Stream stream = webResponse.GetResponseStream()) {
-                    byte[] temp = new byte[65536];
-                    int t = stream.Read(temp, 0, 65536);
-                    read = new byte[t];
-                    Array.Copy(temp, 0, read, 0, t);
+                    MemoryStream memStr = new MemoryStream();
+                    stream.CopyTo(memStr);
+                    read = memStr.ToArray();
                 }
-                webResponse.Dispose();
 
                 error = false;
                 return read;
@@ -218,19 +214,19 @@ namespace TordeNo.Networking
 
 
             try {
-                System.Net.WebResponse webResponse = request.EndGetResponse(r);
-                Stream stream = webResponse.GetResponseStream();
+                using (System.Net.WebResponse webResponse = request.EndGetResponse(r))
+                using (Stream stream = webResponse.GetResponseStream()) {
+                    MemoryStream memStr = new MemoryStream();
+                    byte[] temp = new byte[4096];
 
-                MemoryStream memStr = new MemoryStream();
-                byte[] temp = new byte[4096];
+                    do {
+                        read = stream.Read(temp, 0, temp.Length);
+                        memStr.Write(temp, 0, read);
+                    }
+                    while (read > 0);
 
-                do {
-                    read = stream.Read(temp, 0, temp.Length);
-                    memStr.Write(temp, 0, read);
+                    return memStr.ToArray();
                 }
-                while (read > 0);
-
-                return memStr.ToArray();
             }
             catch (Exception) {
                 return null;

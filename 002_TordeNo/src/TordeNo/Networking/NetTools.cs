@@ -23,8 +23,8 @@ namespace TordeNo.Networking
             int tmpint = 0;
             string gp;
 
-            // The stream is never closed here. It only wraps the response bytes, and a null
-            // response fails at this line.
+            // The stream is never closed here. It only wraps the response bytes; a null response
+            // is never passed in.
             MemoryStream ms = new MemoryStream(byteArray);
             kmlReader.setInputStream(ms);
             while (true)
@@ -77,7 +77,6 @@ namespace TordeNo.Networking
                         string newOnlineName = kmlReader.readString();
 
                         // don't reset if exists
-                        if (g.cfg.playerName == "")
                         if (Tools.isUnsetPlayerName(g.cfg.playerName))
                             g.cfg.playerName = newOnlineName;
 
@@ -148,15 +147,15 @@ namespace TordeNo.Networking
                         Tools.asyncMessageBox("Online server", "There was an error setting your player name. Please retry.");
                         return true;
                     }
-                    // The reply is read as space-separated fields, and the third field carries the
-                    // status code. A reply with fewer than three fields throws at the index.
+                    // The reply is read as space-separated fields, and the third field, where there
+                    // is one, carries the status code.
                     sres = System.Text.Encoding.UTF8.GetString(nm.response, 0, nm.response.Length);
                     if (nm.response == null || !sres.StartsWith("OK "))
                     {
                         arRes = sres.Split(' ');
-                        if (arRes[2] == "2")
+                        if (arRes.Length > 2 && arRes[2] == "2")
                             Tools.asyncMessageBox("Online server", "You're no longer allowed to change your name.");
-                        else if (arRes[2] == "3")
+                        else if (arRes.Length > 2 && arRes[2] == "3")
                             Tools.asyncMessageBox("Online server", "I'm a database newbie but I think your previous name was not really a name. I'm sure you know a lot more than me and will eventually find a bug, but you'll have to find another WP7 to continue testing SQL injection ;) ");
                         else
                             Tools.asyncMessageBox("Online server", "There was an error setting your player name. Please retry.");
@@ -164,7 +163,7 @@ namespace TordeNo.Networking
                     else
                     {
                         arRes = sres.Split(' ');
-                        if (arRes[2] == "1")
+                        if (arRes.Length > 2 && arRes[2] == "1")
                             Tools.asyncMessageBox("Online server", "A previous name was found inapropiated and was changed. Please do not submit inapropiated names again.");
                         else
                             Tools.asyncMessageBox("Online server", "Name changed");
@@ -178,16 +177,17 @@ namespace TordeNo.Networking
                     }
                     sres = System.Text.Encoding.UTF8.GetString(nm.response, 0, nm.response.Length);
                     arRes = sres.Split(' ');
-                    // The third field is read as a country code. Only an OK reply shows a message;
-                    // any other reply is dropped without one.
-                    if (arRes[0] == "OK")
+                    // The third field is read as a country code. Only an OK reply that carries one
+                    // shows a message; any other reply is dropped without one.
+                    if (arRes[0] == "OK" && arRes.Length > 2)
                     {
                         nameStr = CountryHelper.getCountryName(arRes[2]);
                         Tools.asyncMessageBox("Online server", "Flag changed: " + nameStr);
                     }
                     return false;
                 case "HELLO":
-                    processHello(nm.response);
+                    if (nm.response != null)
+                        processHello(nm.response);
                     return true;
                 case "ONL_GAME":
                     // Online game replies are not handled here. They are queued again for the game
