@@ -50,7 +50,7 @@ namespace GameServer
 			Dictionary<string, string> fields = new Dictionary<string, string>();
 			KMLReader reader = new KMLReader(new MemoryStream(request));
 			string key;
-			while (reader.readHeader(out key) == KMLReaderStatus.OK)
+			while (reader.readHeader(out key) == KMLReaderStatus.KMLR_OK)
 				fields[key] = reader.readString();
 			string action = fields.GetValueOrDefault("action", "");
 			StringBuilder line = new StringBuilder(path + " " + action);

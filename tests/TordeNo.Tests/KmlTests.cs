@@ -30,7 +30,7 @@ namespace TordeNo.Tests
 			KMLReader reader = new KMLReader(data);
 			string key = null;
 			int length = 0;
-			Assert.Equal(KMLReaderStatus.OK, reader.readHeader(ref key, ref length));
+			Assert.Equal(KMLReaderStatus.KMLR_OK, reader.readHeader(ref key, ref length));
 			Assert.Equal(-42, reader.readInteger());
 			reader.readHeader(ref key, ref length);
 			Assert.Equal(1.5f, reader.readFloat());
@@ -51,7 +51,7 @@ namespace TordeNo.Tests
 			Assert.Equal(new float[] { 0.25f, -3f }, Tools.toFloatArray(reader.readBinaryData()));
 			reader.readHeader(ref key, ref length);
 			Assert.Equal(7, ((GameProgress)reader.readSerializedProperty(typeof(GameProgress))).beatenLevels);
-			Assert.Equal(KMLReaderStatus.EOF, reader.readHeader(ref key, ref length));
+			Assert.Equal(KMLReaderStatus.KMLR_EOF, reader.readHeader(ref key, ref length));
 
 			KMLTree tree = KMLTree.createKMLTree(data);
 			Assert.Equal(-42, tree.getInt("int", 0));
@@ -71,8 +71,8 @@ namespace TordeNo.Tests
 			reader.readHeader(ref key, ref length);
 			reader.readHeader(ref key, ref length);
 			Assert.Equal(("b", 7), (key, reader.readInteger()));
-			Assert.Equal(KMLReaderStatus.ERROR, reader.readHeader(ref key, ref length));
-			Assert.Equal(KMLReaderStatus.FileNotFound, new KMLReader().readHeader(ref key, ref length));
+			Assert.Equal(KMLReaderStatus.KMLR_ERROR, reader.readHeader(ref key, ref length));
+			Assert.Equal(KMLReaderStatus.KMLR_FILE_NOT_FOUND, new KMLReader().readHeader(ref key, ref length));
 		}
 	}
 }

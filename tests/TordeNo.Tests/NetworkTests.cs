@@ -51,7 +51,7 @@ namespace TordeNo.Tests
 			KMLReader reader = new KMLReader(FileIO.readLocalFile("netData.kml"));
 			string key;
 			int count = 0;
-			while (reader.readHeader(out key) == KMLReaderStatus.OK)
+			while (reader.readHeader(out key) == KMLReaderStatus.KMLR_OK)
 				if (key == "dataType" && reader.readString() == dataType)
 					count++;
 			return count;

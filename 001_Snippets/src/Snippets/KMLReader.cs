@@ -63,12 +63,12 @@ namespace Snippets
 		public KMLReaderStatus readHeader(ref string key, ref int valueLength)
 		{
 			if (data == null)
-				return KMLReaderStatus.FileNotFound;
+				return KMLReaderStatus.KMLR_FILE_NOT_FOUND;
 			skip();
 			while (pos < data.Length && isBlank(data[pos]))
 				pos++;
 			if (pos >= data.Length)
-				return KMLReaderStatus.EOF;
+				return KMLReaderStatus.KMLR_EOF;
 
 			int start = pos;
 			while (pos < data.Length && !isBlank(data[pos]))
@@ -80,7 +80,7 @@ namespace Snippets
 			{
 				// A key alone opens a section, or closes one.
 				sectionDepth += key.StartsWith("/") ? -1 : 1;
-				return KMLReaderStatus.OK;
+				return KMLReaderStatus.KMLR_OK;
 			}
 
 			pos++;
@@ -92,18 +92,19 @@ namespace Snippets
 				digits++;
 			}
 			if (digits == 0 || pos >= data.Length || data[pos] != ':' || length > data.Length - pos - 1)
-				return KMLReaderStatus.ERROR;
+				return KMLReaderStatus.KMLR_ERROR;
 			pos++;
 			valueStart = pos;
 			this.valueLength = valueLength = length;
 			valuePending = true;
-			return KMLReaderStatus.OK;
+			return KMLReaderStatus.KMLR_OK;
 		}
 
 		public KMLReaderStatus readHeader(out string key)
 		{
-			int length;
-			return this.readHeader(out key, out length);
+			key = null;
+			int length = 0;
+			return readHeader(ref key, ref length);
 		}
 
 		byte[] takeValue()
@@ -196,22 +197,9 @@ namespace Snippets
 			int length = 0;
 			while (sectionDepth >= depth && depth > 0)
 			{
-				if (readHeader(ref key, ref length) != KMLReaderStatus.OK)
+				if (readHeader(ref key, ref length) != KMLReaderStatus.KMLR_OK)
 					return;
 			}
-		}
-	}
-
-	public static class KMLReaderOutForms
-	{
-		/// <summary>
-		/// The out form of readHeader(ref key, ref length).
-		/// </summary>
-		public static KMLReaderStatus readHeader(this KMLReader reader, out string key, out int valueLength)
-		{
-			key = null;
-			valueLength = 0;
-			return reader.readHeader(ref key, ref valueLength);
 		}
 	}
 }

@@ -29,9 +29,9 @@ namespace Snippets
 			while (true)
 			{
 				KMLReaderStatus status = reader.readHeader(ref key, ref length);
-				if (status == KMLReaderStatus.EOF)
+				if (status == KMLReaderStatus.KMLR_EOF)
 					break;
-				if (status != KMLReaderStatus.OK)
+				if (status != KMLReaderStatus.KMLR_OK)
 					return null;
 				KMLTree node = new KMLTree();
 				node.key = key;

@@ -156,7 +156,7 @@ namespace Snippets
             while (true)
             {
                 KMLReaderStatus reader = kmlReader.readHeader(out varName);
-                if (reader != KMLReaderStatus.Success) break;
+                if (reader != KMLReaderStatus.KMLR_OK) break;
                 string str3;
                 string str2;
                 switch (varName)

@@ -179,11 +179,11 @@ namespace Snippets
 			while (true)
 			{
 				status = reader.readHeader(ref name, ref value);
-				if ((status == KMLReaderStatus.FileNotFound))
+				if ((status == KMLReaderStatus.KMLR_FILE_NOT_FOUND))
 					return false;
-				else if ((status == KMLReaderStatus.EOF))
+				else if ((status == KMLReaderStatus.KMLR_EOF))
 					break;
-				else if ((status == KMLReaderStatus.ERROR))//don't parse errors for now
+				else if ((status == KMLReaderStatus.KMLR_ERROR))//don't parse errors for now
 					return false;
 				if ((name == "/macroSpriteList"))
 					break;
@@ -251,13 +251,13 @@ namespace Snippets
 			while (true)
 			{
 				status = reader.readHeader(ref name, ref value);
-				if ((status == KMLReaderStatus.EOF))
+				if ((status == KMLReaderStatus.KMLR_EOF))
 					return false;
 				if ((name == "/macroSpriteList"))
 					return true;
-				if ((status == KMLReaderStatus.FileNotFound))
+				if ((status == KMLReaderStatus.KMLR_FILE_NOT_FOUND))
 					return false;
-				if ((status == KMLReaderStatus.ERROR))
+				if ((status == KMLReaderStatus.KMLR_ERROR))
 					return false;
 				switch (name)
 				{

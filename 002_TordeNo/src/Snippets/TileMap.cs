@@ -53,8 +53,8 @@ namespace Snippets {
 			//do the hierachy
 			while (true) {
 				st = reader.readHeader (ref name, ref elementLen);
-				if (st == KMLReaderStatus.DONE_ERROR) return false;
-				if (st != KMLReaderStatus.DONE_OK)  break;
+				if (st == KMLReaderStatus.KMLR_ERROR) return false;
+				if (st != KMLReaderStatus.KMLR_OK)  break;
 
 				switch (name) {
 				case "baseDir":
@@ -111,8 +111,8 @@ namespace Snippets {
 			//do the hierachy
 			while (true) {
 				st = reader.readHeader (ref name, ref elementLen);
-				if (st == KMLReaderStatus.DONE_ERROR) return false;
-				if (st != KMLReaderStatus.DONE_OK)  break;
+				if (st == KMLReaderStatus.KMLR_ERROR) return false;
+				if (st != KMLReaderStatus.KMLR_OK)  break;
 
 				string[] metr;
 				
@@ -185,7 +185,7 @@ namespace Snippets {
 				st = reader.readHeader (ref name, ref elementLen);
 				// Unlike the other loaders, a read error ends the loop and still returns true with
 				// whatever layers were read.
-				if (st != KMLReaderStatus.DONE_OK)  break;
+				if (st != KMLReaderStatus.KMLR_OK)  break;
 
 				switch (name) {
 				

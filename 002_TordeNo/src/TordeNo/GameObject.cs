@@ -220,7 +220,7 @@ namespace TordeNo
             while (done)
             {
                 status = kml.readHeader(ref str, ref intVal);
-                if (status != KMLReaderStatus.NO_ERROR)
+                if (status != KMLReaderStatus.KMLR_OK)
                 {
                     break;
                 }

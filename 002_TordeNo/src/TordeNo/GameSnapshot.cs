@@ -77,7 +77,7 @@ namespace TordeNo
                 string name;
                 KMLReaderStatus status = kml.readHeader(out name);
                 // Any read error ends loading with false, and fields read so far stay set.
-                if (status != KMLReaderStatus.RS_OK)
+                if (status != KMLReaderStatus.KMLR_OK)
                     return false;
                 if (name == "/gs")
                     break;

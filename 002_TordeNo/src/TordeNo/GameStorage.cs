@@ -51,10 +51,10 @@ namespace TordeNo
 				while(true)
 				{
 					KMLReaderStatus status = reader.readHeader(ref key, ref tapSize);
-					if(status == KMLReaderStatus.EOB_REACHED)break;
+					if(status == KMLReaderStatus.KMLR_EOF)break;
 					// Any status other than a read key ends the loop, so a damaged entry stops the
 					// load and keeps the values read so far.
-					if(status != KMLReaderStatus.KEY_SUCCESSFULLY_READ)break;
+					if(status != KMLReaderStatus.KMLR_OK)break;
 
 					switch(key)
 					{

@@ -58,7 +58,7 @@ namespace TordeNo
 
             KMLReader kml = new KMLReader(stream);
             string name;
-            while(kml.readHeader(out name) == KMLReaderStatus.OK)
+            while(kml.readHeader(out name) == KMLReaderStatus.KMLR_OK)
             {
                 // "shop" entries are the items bought, in order, that the shop hands over in replay.
                 if(name == "shop")

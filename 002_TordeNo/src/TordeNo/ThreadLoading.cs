@@ -342,7 +342,7 @@ namespace TordeNo {
 			ms = GZipTools.getDecompressedStream(ms);
 
 			kml.setInputStream(ms);
-			while ((status = kml.readHeader(ref section, ref line)) == KMLReaderStatus.OK) {
+			while ((status = kml.readHeader(ref section, ref line)) == KMLReaderStatus.KMLR_OK) {
 				switch (section) {
 					case "obj":
 						GameObject obj = new GameObject();

@@ -374,7 +374,7 @@ namespace TordeNo.Networking
                 status = kml.readHeader(ref word, ref dummy);
 
                 //Check if we come out of here by EOF.
-                if(status != KMLReaderStatus.NewPropertyRead) break;
+                if(status != KMLReaderStatus.KMLR_OK) break;
 
                 switch(word) {
                 case "message":

@@ -17,7 +17,7 @@ namespace TordeNo.Networking
         static void processHello(byte[] byteArray)
         {
             KMLReader kmlReader = new KMLReader();
-            string varName;
+            string varName = null;
             string tmpstr;
             KMLReaderStatus reader;
             int tmpint = 0;
@@ -29,8 +29,8 @@ namespace TordeNo.Networking
             kmlReader.setInputStream(ms);
             while (true)
             {
-                reader = kmlReader.readHeader(out varName, out tmpint);
-                if (reader != KMLReaderStatus.Success) break;
+                reader = kmlReader.readHeader(ref varName, ref tmpint);
+                if (reader != KMLReaderStatus.KMLR_OK) break;
                 switch (varName)
                 {
                     case "id":
