@@ -1,0 +1,7 @@
+namespace TordeNo.Menu {
+	enum MenuPopupType
+	{
+		AskRateUs = 0,
+		GameIsLocked
+	}
+}
