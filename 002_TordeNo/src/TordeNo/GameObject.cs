@@ -1163,7 +1163,7 @@ namespace TordeNo
                 x = tileList[i].posX;
                 y = tileList[i].posY;
 
-                uint transportProp = layer.getTileProperty(x, y, (int)TileProp.RAT_PASSAGE,2);
+                uint transportProp = layer.getTileProperty(x, y, (int)TileProp.HORIZONTAL_RAT_PASSAGE,2);
                 if (transportProp == 0)
                     continue;
                 tile = layer.getTileAt(x, y);
@@ -1543,14 +1543,14 @@ namespace TordeNo
 
                 // A solid tile that is not passage also reverses the duck. It then stops this
                 // frame's processing.
-                uint prop = g.map.layerList[item.nLayer].getTileProperty(item.posX, item.posY, (int)TileProp.COMPLETE, 1);
+                uint prop = g.map.layerList[item.nLayer].getTileProperty(item.posX, item.posY, (int)TileProp.SOLID, 1);
                 if (prop == 0)
                     continue;
 
-                prop = g.map.layerList[item.nLayer].getTileProperty(item.posX, item.posY, (int)TileProp.RAT_PASSAGE, 1);
+                prop = g.map.layerList[item.nLayer].getTileProperty(item.posX, item.posY, (int)TileProp.HORIZONTAL_RAT_PASSAGE, 1);
                 if (prop != 0)
                     continue;
-                prop = g.map.layerList[item.nLayer].getTileProperty(item.posX, item.posY, (int)TileProp.RAT_PASSAGE + 1, 1);
+                prop = g.map.layerList[item.nLayer].getTileProperty(item.posX, item.posY, (int)TileProp.HORIZONTAL_RAT_PASSAGE + 1, 1);
                 if (prop != 0)
                     continue;
 
@@ -1954,11 +1954,11 @@ namespace TordeNo
             {
                 TileLayer tl = g.map.layerList[tileList[i].nLayer];
 
-                val = tl.getTileProperty(tileList[i].posX, tileList[i].posY, (int)TileProp.COMPLETE);
+                val = tl.getTileProperty(tileList[i].posX, tileList[i].posY, (int)TileProp.SOLID);
                 if (val == 0)
                     continue;
 
-                val = tl.getTileProperty(tileList[i].posX, tileList[i].posY, (int)TileProp.DAMAGE);
+                val = tl.getTileProperty(tileList[i].posX, tileList[i].posY, (int)TileProp.DAMAGE_ON_WALK);
                 if (val == 0)
                 {
                     break; // no es una punxa
@@ -2575,13 +2575,13 @@ namespace TordeNo
                         {
                             if (objType == ObjectType.VERTICAL_TUBE || objType == ObjectType.HORIZONTAL_TUBE)
                             {
-                                val = tl.getTileProperty(tileList[nCount].posX, tileList[nCount].posY, (int)TileProp.RAT_PASSAGE, 2);
+                                val = tl.getTileProperty(tileList[nCount].posX, tileList[nCount].posY, (int)TileProp.HORIZONTAL_RAT_PASSAGE, 2);
                                 if (val == 0)
                                     continue;
                             }
                             else
                             {
-                                val = tl.getTileProperty(tileList[nCount].posX, tileList[nCount].posY, (int)TileProp.USABLE, 4);
+                                val = tl.getTileProperty(tileList[nCount].posX, tileList[nCount].posY, (int)TileProp.LAUNCH_UP, 4);
                                 if (val == 0)
                                     continue;
                             }

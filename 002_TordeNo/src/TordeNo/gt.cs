@@ -164,7 +164,7 @@ namespace TordeNo
 
 		// Checks Launcher, Tuberia and TELEFONO (for pushBack, we have now PUSH_BACK)
 			buscaInfoGenericWall(out g.infoTuberiaBmp,out g.infoTuberiaIndex,(int)TileProp.PUSH_BACK,"wall");
-			buscaInfoGenericWall(out g.infoLauncherBmp,out g.infoLauncherIndex,(int)TileProp.LAUNCHER,"wall");
+			buscaInfoGenericWall(out g.infoLauncherBmp,out g.infoLauncherIndex,(int)TileProp.LAUNCH_UP,"wall");
 			// Doors are on object layer
 			buscaInfoGenericWall(out g.infoDoorBmp,out g.infoDoorGeneratorIndex,(int)TileProp.DOOR_GENERATOR,"decor");
 			buscaInfoGenericWall(out g.infoDoorBmp,out g.infoDoorSwitchIndex,(int)TileProp.DOOR_SWITCH,"decor");
