@@ -1,6 +1,0 @@
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework;
-
-namespace Snippets
-{
-}
