@@ -8,11 +8,6 @@ namespace Snippets
 		byte[] data;
 		int pos = 0;
 
-		public ByteStream()
-		{
-			data = new byte[0];
-		}
-
 		public ByteStream(byte[] _data)
 		{
 			data = _data;

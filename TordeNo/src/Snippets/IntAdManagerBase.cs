@@ -155,8 +155,8 @@ namespace Snippets
             kmlReader.setInputStream(ms);
             while (true)
             {
-                KMLReaderStatus reader = kmlReader.readHeader(out varName);
-                if (reader != KMLReaderStatus.KMLR_OK) break;
+                KMLReaderStatus status = kmlReader.readHeader(out varName);
+                if (status != KMLReaderStatus.KMLR_OK) break;
                 string str3;
                 string str2;
                 switch (varName)

@@ -169,7 +169,7 @@ namespace Snippets
 			Texture2DWithIndex bmp;
 			KMLReaderStatus status;
 
-			int string_BitsPerPixel = 0;
+			int bitsPerPixel = 0;
 			MacroSprite currentSprite = null;
 			Sequence currentSeq = null;
 			MemoryStream dades = FileIO.readContentFile(filename);
@@ -179,13 +179,13 @@ namespace Snippets
 			while (true)
 			{
 				status = reader.readHeader(ref name, ref value);
-				if ((status == KMLReaderStatus.KMLR_FILE_NOT_FOUND))
+				if (status == KMLReaderStatus.KMLR_FILE_NOT_FOUND)
 					return false;
-				else if ((status == KMLReaderStatus.KMLR_EOF))
+				else if (status == KMLReaderStatus.KMLR_EOF)
 					break;
-				else if ((status == KMLReaderStatus.KMLR_ERROR))//don't parse errors for now
+				else if (status == KMLReaderStatus.KMLR_ERROR)//don't parse errors for now
 					return false;
-				if ((name == "/macroSpriteList"))
+				if (name == "/macroSpriteList")
 					break;
 				switch (name)
 				{
@@ -194,7 +194,7 @@ namespace Snippets
 						throw new Exception("La versio del fitxer .sas no es la 2. Convertir!");
 					break;
 				case "bitmap":
-					string_BitsPerPixel = reader.readInteger();
+					bitsPerPixel = reader.readInteger();
 					break;
 				case "filename":
 					instruction = reader.readString();
@@ -251,13 +251,13 @@ namespace Snippets
 			while (true)
 			{
 				status = reader.readHeader(ref name, ref value);
-				if ((status == KMLReaderStatus.KMLR_EOF))
+				if (status == KMLReaderStatus.KMLR_EOF)
 					return false;
-				if ((name == "/macroSpriteList"))
+				if (name == "/macroSpriteList")
 					return true;
-				if ((status == KMLReaderStatus.KMLR_FILE_NOT_FOUND))
+				if (status == KMLReaderStatus.KMLR_FILE_NOT_FOUND)
 					return false;
-				if ((status == KMLReaderStatus.KMLR_ERROR))
+				if (status == KMLReaderStatus.KMLR_ERROR)
 					return false;
 				switch (name)
 				{
@@ -485,8 +485,7 @@ namespace Snippets
 			if (binaryData.Count() != this.sizeX * this.sizeY * 4)
 				throw new Exception("Error loading binary data from layers");
 
-			ByteStream stream = new ByteStream();
-			stream = new ByteStream(binaryData);
+			ByteStream stream = new ByteStream(binaryData);
 			for (int y = 0; y < this.sizeY; y++)
 				for (int x = 0; x < this.sizeX; x++)
 				{
@@ -540,15 +539,15 @@ namespace Snippets
 					int cellX = (td.index & 255);
 					int cellY = (td.index >> 8) & 255;
 					TileBmpInfo tbi = TordeNo.g.map.bmpList[td.bmpID];
-					uint val = tbi.getTileProperty(cellX, cellY, 0, 1);
+					uint val = tbi.getTileProperty(cellX, cellY, (int)TordeNo.TileProp.SOLID, 1);
 					if (val == 0)
 						continue;
 					if ((td.flags & 128) != 0)
 						return false;
 
-					// Bit 3 marks a one-way platform: it blocks only if the previous Y was not
+					// VERTICAL_PASSAGE marks a one-way platform: it blocks only if the previous Y was not
 					// below the top of that tile row.
-					if (tbi.getTileProperty(cellX, cellY, 3, 1) != 0 && oldY > y * 2048)
+					if (tbi.getTileProperty(cellX, cellY, (int)TordeNo.TileProp.VERTICAL_PASSAGE, 1) != 0 && oldY > y * 2048)
 						continue;
 					return false;
 				}

@@ -19,7 +19,7 @@ namespace TordeNo.Networking
             KMLReader kmlReader = new KMLReader();
             string varName = null;
             string tmpstr;
-            KMLReaderStatus reader;
+            KMLReaderStatus status;
             int tmpint = 0;
             string gp;
 
@@ -29,8 +29,8 @@ namespace TordeNo.Networking
             kmlReader.setInputStream(ms);
             while (true)
             {
-                reader = kmlReader.readHeader(ref varName, ref tmpint);
-                if (reader != KMLReaderStatus.KMLR_OK) break;
+                status = kmlReader.readHeader(ref varName, ref tmpint);
+                if (status != KMLReaderStatus.KMLR_OK) break;
                 switch (varName)
                 {
                     case "id":
