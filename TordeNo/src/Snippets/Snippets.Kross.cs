@@ -202,12 +202,12 @@ namespace Snippets
 					{
 						// 19 is the length of the prefix being removed.
 						instruction = instruction.Substring(19);
-						instruction = cpp.removeExtension(instruction);
+						instruction = Tools.removeExtension(instruction);
 					}
 					if (instruction.StartsWith("T:/"))
 					{
 						instruction = instruction.Substring(3);
-						instruction = cpp.removeExtension(instruction);
+						instruction = Tools.removeExtension(instruction);
 					}
 					bmp.tex = Snippets.Tools.safeLoadTexture2D(instruction);
 					bmp.filename = instruction;

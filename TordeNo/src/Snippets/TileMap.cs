@@ -97,7 +97,7 @@ namespace Snippets {
 			int bmpId = 0;
 
 			// The sub-tile file sits beside the index file with its extension swapped for ".sii".
-			f = cpp.removeExtension ("Content/" + filename);
+			f = Tools.removeExtension ("Content/" + filename);
 			f += ".sii";
 			
 			// Old sub-tiles are dropped first so reloading does not add duplicates.
@@ -355,7 +355,7 @@ namespace Snippets {
 					bmpList [i].tex = null;
 				
 					Texture2D tex;
-					string ff = "iphone/" + cpp.removeExtension (bmpList [i].filename);
+					string ff = "iphone/" + Tools.removeExtension (bmpList [i].filename);
 	                ff = ff.Replace ("\\", "/");
 	                tex = Tools.safeLoadTexture2D(ff);
 					bmpList [i].tex = tex;
@@ -364,7 +364,7 @@ namespace Snippets {
 					bmpList[i].originalWidth = tex.Width / 2;
 					bmpList[i].originalHeight = tex.Height / 2;
 
-					string fileTpf =    cpp.removeExtension (bmpList [i].filename) + ".tpr";
+					string fileTpf =    Tools.removeExtension (bmpList [i].filename) + ".tpr";
 
 					bmpList [i].loadTileProperties (fileTpf);
 				

@@ -81,11 +81,6 @@ namespace Snippets
 			return randBetween(0, 100) < percent;
 		}
 
-		public static string removeExtension(string filename)
-		{
-			return Tools.removeExtension(filename);
-		}
-
 		public static void sleep(int ms)
 		{
 			Thread.Sleep(ms);
