@@ -47,7 +47,6 @@ namespace TordeNo
 			if(nBmp == -1)return;
 
 			TileBmpInfo bmpTuberia = g.map.bmpList[nBmp];
-			nBmp = nBmp;
 
 			// Se buscan uno de los tiles de la tuberia dentro del mapa de tiles
 			// para sacar el ID del tile (índice == x + y*256)

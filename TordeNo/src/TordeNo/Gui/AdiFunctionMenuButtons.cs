@@ -20,7 +20,6 @@ namespace TordeNo.Gui
 			if(om1 == null)return;
 			
 			Microsoft.Xna.Framework.Graphics.Texture2D tex = TordeNo.g.ui.bracket;
-			int w = 32 + 12;
 			int w2 = tex.Width;
 			int h2 = tex.Height;
 
@@ -45,7 +44,6 @@ namespace TordeNo.Gui
 			if(om1 == null)return;
 			
 			Microsoft.Xna.Framework.Graphics.Texture2D tex = TordeNo.g.ui.bracket;
-			int h = 32+12;
 			int w2 = tex.Width;
 			int h2 = tex.Height;
 
@@ -79,7 +77,6 @@ namespace TordeNo.Gui
 			Microsoft.Xna.Framework.Graphics.Texture2D tex = TordeNo.g.ui.bracket;
 
 			int sizex = 64 - 6;
-			int sizey = 48;
 			int separation = 23;
 
 			// The row is centred on a 512 pixel wide screen, and each entry is 23 pixels below the
@@ -111,9 +108,6 @@ namespace TordeNo.Gui
 			if(om0 == null)return;
 			ObjectMenu2 om1 = getObjectMenu(nMe);
 			if(om1 == null)return;
-			
-			Microsoft.Xna.Framework.Graphics.Texture2D tex = TordeNo.g.ui.bracket;
-			int j = nMe;
 		}
 	}
 }

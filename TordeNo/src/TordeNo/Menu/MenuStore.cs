@@ -60,7 +60,7 @@ namespace TordeNo.Menu
 
         void outputOption(string key, string text, int index)
         {
-            int x, y, width, height;
+            int y, width, height;
             Rectangle rect;
 
             width = g.ui.creditsContainer.Width;
