@@ -92,8 +92,7 @@ namespace TordeNo
             MenuMain.drawBackground();
             TordeNo.Gui.MenuGenerator.RtDraw();
             renderOptions(gt);
-            // The batch begun above is ended through g.spriteBatch.
-            TordeNo.g.spriteBatch.End();
+            TordeNo.g.guiSpriteBatch.End();
         }
     }
 }

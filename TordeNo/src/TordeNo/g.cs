@@ -25,14 +25,6 @@ namespace TordeNo
 		public static int guiWidth;
 		public static int guiHeight;
 
-		/// <summary>
-		/// Older name for guiSpriteBatch, so both names draw into the same batch.
-		/// </summary>
-		public static SpriteBatch spriteBatch
-		{
-			get{return guiSpriteBatch;}
-		}
-
 		public static int gameWidth;
 		public static int gameHeight;
 

@@ -79,11 +79,9 @@ namespace TordeNo.Menu
 				outputOption("", "Character sprite art: Tamsin Vale", 2);
 				outputOption("", "UI: Rowan Ketts", 3);
 			} else {
-				// The debug readout draws with g.spriteBatch, not the GUI batch that Draw begins
-				// and ends.
 				for (int t = 0; t < g.logText.Count(); t++)
-					g.defaultFont.print(g.spriteBatch, 40, 160+t*19, g.logText[t]);	
-				g.defaultFont.print(g.spriteBatch, 0, 84, 
+					g.defaultFont.print(g.guiSpriteBatch, 40, 160+t*19, g.logText[t]);	
+				g.defaultFont.print(g.guiSpriteBatch, 0, 84, 
 					String.Format("ID: {0} (online {1}) vr {2}", 
 						g.anonymousUserId, g.cfg.onlineID, Tools.getGameVersionString(true)));
 			}

@@ -100,8 +100,7 @@ namespace TordeNo.Menu
 			for (int t=0; t < strList.Length; t++) {
 				string prin = strList[t].Replace("\t", "").Replace("\r", "");
 				g.adiFont.setScale(0.5f);
-				// Lines go through g.spriteBatch while buttons use g.guiSpriteBatch.
-				g.adiFont.print(g.spriteBatch, g.guiWidth/2, y+dy*t, prin, 
+				g.adiFont.print(g.guiSpriteBatch, g.guiWidth/2, y+dy*t, prin, 
 					PrintFlags.Scale|PrintFlags.Centered);
 			}
 		}
